@@ -1,0 +1,8 @@
+using System.Runtime.CompilerServices;
+
+namespace Talteto.HWApi.Interface.TypeLabel
+{
+    [CompilerGenerated]
+    class NamespaceDoc
+    { }
+}

@@ -1,0 +1,8 @@
+using System.Runtime.CompilerServices;
+
+namespace Talteto.HWApi
+{
+  [CompilerGenerated]
+  class NamespaceDoc
+  { }
+}
