@@ -633,6 +633,292 @@ EXPORT int32_t HWApiOpControlsSetLED(uint32_t ledIndex, int32_t ledState)
     return RESULT_OK;
 }
 
+/* ---- type label and diagnosis ---- */
+
+EXPORT int32_t HWApiTypeLabelGetDeviceInfo(int32_t typePltDevice, DeviceInfo *info)
+{
+    if (typePltDevice != 0)
+    {
+        return RESULT_NOT_OK;
+    }
+    lock();
+    *info = sTypeLabel;
+    unlock();
+    return RESULT_OK;
+}
+
+EXPORT int32_t HWApiDiagGetSensor(uint32_t sensor, int32_t *value)
+{
+    int32_t result = RESULT_OK;
+    lock();
+    if (sensor == 4)
+    {
+        *value = sCpuTemp;
+    }
+    else if (sensor == 5)
+    {
+        *value = sFanSpeed;
+    }
+    else
+    {
+        result = RESULT_NOT_OK;
+    }
+    unlock();
+    return result;
+}
+
+EXPORT int32_t HWApiDiagGetBatteryStatus(BatteryStatus *status)
+{
+    lock();
+    int32_t result = sBatteryAvailable ? RESULT_OK : RESULT_NOT_EQUIPPED;
+    if (sBatteryAvailable)
+    {
+        *status = sBattery;
+    }
+    unlock();
+    return result;
+}
+
+/* ---- connection box ---- */
+
+typedef union {
+    uint32_t address;
+    DeviceInfo detected;
+    struct { uint32_t address; DeviceInfo info; } addressInfo;
+    struct { DeviceInfo detected, info; } disconnectNotPossible;
+    struct { double distance; int32_t zone; } walUpdate;
+} BoxEventData;
+
+typedef struct { int32_t type; BoxEventData data; } BoxEvent;
+typedef struct { int32_t result; uint32_t address; } AddressSwitchEvent;
+
+static Queue sBoxEvents, sAddressSwitchEvents;
+_Static_assert(sizeof(BoxEvent) <= sizeof(sBoxEvents.entries[0]), "queue entry too small");
+
+/* queues a connection box event of the type (1-9) with the box's data; call with the lock held */
+static void queueBoxEvent(int32_t type)
+{
+    BoxEvent event;
+    memset(&event, 0, sizeof(event));
+    event.type = type;
+    switch (type)
+    {
+        case 1:
+            event.data.address = sBoxAddress;
+            break;
+        case 2: case 4: case 6:
+            event.data.detected = sBox;
+            break;
+        case 3: case 5:
+            event.data.addressInfo.address = sBoxAddress;
+            event.data.addressInfo.info = sBox;
+            break;
+        case 7:
+            event.data.disconnectNotPossible.detected = sBox;
+            event.data.disconnectNotPossible.info = sBox;
+            break;
+        case 9:
+            event.data.walUpdate.distance = sBoxDistance;
+            event.data.walUpdate.zone = sBoxZone;
+            break;
+    }
+    push(&sBoxEvents, &event, sizeof(event));
+}
+
+static void queueAddressSwitchEvent(int32_t result)
+{
+    AddressSwitchEvent event = { result, sBoxAddress };
+    push(&sAddressSwitchEvents, &event, sizeof(event));
+}
+
+EXPORT int32_t HWApiConnectionBoxGetDeviceInfo(DeviceInfo *info)
+{
+    lock();
+    int32_t result = sBoxPlugged ? RESULT_OK : RESULT_NOT_CONNECTED;
+    if (sBoxPlugged)
+    {
+        *info = sBox;
+    }
+    unlock();
+    return result;
+}
+
+EXPORT int32_t HWApiConnectionBoxGetAddressSwitch(uint32_t *address)
+{
+    lock();
+    int32_t result = sBoxPlugged ? RESULT_OK : RESULT_NOT_CONNECTED;
+    if (sBoxPlugged)
+    {
+        *address = sBoxAddress;
+    }
+    unlock();
+    return result;
+}
+
+EXPORT int32_t HWApiConnectionBoxGetWorkAreaInfo(double *distance, int32_t *zone)
+{
+    lock();
+    *distance = sBoxDistance;
+    *zone = sBoxZone;
+    unlock();
+    return RESULT_OK;
+}
+
+EXPORT int32_t HWApiConnectionBoxSetCommand(int32_t command)
+{
+    if (command < 1 || command > 3)
+    {
+        return RESULT_NOT_OK;
+    }
+    lock();
+    int32_t result = sBoxPlugged ? RESULT_OK : RESULT_NOT_CONNECTED;
+    if (sBoxPlugged)
+    {
+        sBoxCommand = command;
+        if (command == 1)
+        {
+            queueBoxEvent(5);       /* connected */
+        }
+        else if (command == 2)
+        {
+            queueBoxEvent(3);       /* disconnected: connect is possible again */
+        }
+    }
+    unlock();
+    return result;
+}
+
+/* waits up to the timeout for the first entry of the queue and takes it; call with the lock held */
+static int takeFirst(Queue *queue, void *entry, size_t size, int32_t timeoutMs)
+{
+    struct timespec deadline = deadlineIn(timeoutMs);
+    while (queue->count == 0)
+    {
+        if (!waitForChange(&deadline) && queue->count == 0)
+        {
+            return 0;
+        }
+    }
+    memcpy(entry, queue->entries[0], size);
+    removeAt(queue, 0);
+    return 1;
+}
+
+EXPORT int32_t HWApiConnectionBoxGetAddressSwitchEvent(int32_t timeoutMs, uint32_t *address)
+{
+    AddressSwitchEvent event;
+    lock();
+    int taken = takeFirst(&sAddressSwitchEvents, &event, sizeof(event), timeoutMs);
+    unlock();
+    if (!taken)
+    {
+        return RESULT_TIMEOUT;
+    }
+    *address = event.address;
+    return event.result;
+}
+
+EXPORT int32_t HWApiConnectionBoxGetEvent(int32_t timeoutMs, int32_t *eventType, BoxEventData *evtData,
+    uint32_t evtDataBufSize)
+{
+    BoxEvent event;
+    if (evtDataBufSize < sizeof(BoxEventData))
+    {
+        return RESULT_NOT_OK;
+    }
+    lock();
+    int taken = takeFirst(&sBoxEvents, &event, sizeof(event), timeoutMs);
+    unlock();
+    if (!taken)
+    {
+        return RESULT_TIMEOUT;
+    }
+    *eventType = event.type;
+    *evtData = event.data;
+    return RESULT_OK;
+}
+
+/* ---- RFID reader ---- */
+
+static Queue sRfidEvents;
+
+EXPORT int32_t HWApiRFIDModuleAvailable(uint8_t *available)
+{
+    *available = 1;
+    return RESULT_OK;
+}
+
+EXPORT int32_t HWApiRFIDGetUid(uint8_t uid[8])
+{
+    lock();
+    int present = sCardPresent;
+    if (present)
+    {
+        memcpy(uid, sCardUid, sizeof(sCardUid));
+    }
+    unlock();
+    return present ? RESULT_OK : RESULT_NOT_OK;
+}
+
+EXPORT int32_t HWApiRFIDGetUserDataSize(uint32_t *size)
+{
+    lock();
+    int present = sCardPresent;
+    unlock();
+    *size = present ? USER_DATA_SIZE : 0;
+    return present ? RESULT_OK : RESULT_NOT_OK;
+}
+
+static int32_t accessUserData(uint32_t addr, uint8_t *buf, uint32_t len, int write)
+{
+    if (buf == NULL || addr > USER_DATA_SIZE || len > USER_DATA_SIZE - addr)
+    {
+        return RESULT_NOT_OK;
+    }
+    lock();
+    int present = sCardPresent;
+    if (present && write)
+    {
+        memcpy(sCardData + addr, buf, len);
+    }
+    else if (present)
+    {
+        memcpy(buf, sCardData + addr, len);
+    }
+    unlock();
+    return present ? RESULT_OK : RESULT_NOT_OK;
+}
+
+EXPORT int32_t HWApiRFIDReadUserData(uint32_t addr, uint8_t *buf, uint32_t len)
+{
+    return accessUserData(addr, buf, len, 0);
+}
+
+EXPORT int32_t HWApiRFIDWriteUserData(uint32_t addr, const uint8_t *buf, uint32_t len)
+{
+    return accessUserData(addr, (uint8_t *)buf, len, 1);
+}
+
+EXPORT int32_t HWApiRFIDSetLED(uint32_t led, int32_t state)
+{
+    if (led != 0 || (state != 0 && state != 1))
+    {
+        return RESULT_NOT_OK;
+    }
+    lock();
+    sRfidLed = state;
+    unlock();
+    return RESULT_OK;
+}
+
+EXPORT int32_t HWApiRFIDGetEvent(int32_t timeoutMs, int32_t *eventType)
+{
+    lock();
+    int taken = takeFirst(&sRfidEvents, eventType, sizeof(*eventType), timeoutMs);
+    unlock();
+    return taken ? RESULT_OK : RESULT_TIMEOUT;
+}
+
 /* ---- simulation entry ----
  * Commands (one a call; names as in GetAvailableControls):
  *   set NAME VALUE           position or state of a handwheel, switch, potentiometer, push element,
@@ -641,6 +927,14 @@ EXPORT int32_t HWApiOpControlsSetLED(uint32_t ledIndex, int32_t ledState)
  *   axis NAME AXIS VALUE     a joystick axis
  *   key NAME KEY STATE       press (1) or release (0) the key with that index
  *   buzzer NAME              replies "LENGTH FREQ" of the last beep
+ *   typelabel NAME SERIALTEXT IBNTIME SERIAL ORDER HWREVISION VARIANT
+ *   sensor 4|5 VALUE         CPU temperature or fan speed
+ *   battery none | battery ACLINE CHARGE FLAGS PERCENT TIME
+ *   box plug SERIALTEXT SERIAL ADDRESS | box unplug | box address ADDRESS
+ *   box workarea DISTANCE ZONE | box event TYPE (1-9)
+ *   box command              replies the last command set (1 connect, 2 disconnect, 3 cancel)
+ *   card UID (16 hex digits) | card none        places or removes a card on the RFID reader
+ *   rfidled                  replies the RFID LED state
  * Returns 0, or -1 for an unknown command, name or value.
  */
 static int32_t simulateOpControl(const char *command, char *reply, int32_t replySize)
@@ -701,6 +995,116 @@ static int32_t simulateOpControl(const char *command, char *reply, int32_t reply
     return RESULT_OK;
 }
 
+static int32_t simulateDevice(const char *command, char *reply, int32_t replySize)
+{
+    char verb[16], word[TEXT_LEN], text[TEXT_LEN];
+    unsigned int a = 0, b = 0;
+    int value = 0;
+    double distance = 0;
+    int n = sscanf(command, "%15s %59s", verb, word);
+    if (strcmp(verb, "typelabel") == 0)
+    {
+        DeviceInfo info;
+        if (sscanf(command, "%*s %59s %59s %u %u %u %u %u", info.name, info.serialNumberText, &info.ibnTime,
+                &info.serialNumber, &info.orderNumber, &info.hardwareRevision, &info.functionVariant) != 7)
+        {
+            return RESULT_NOT_OK;
+        }
+        sTypeLabel = info;
+    }
+    else if (strcmp(verb, "sensor") == 0 && sscanf(command, "%*s %u %d", &a, &value) == 2 && (a == 4 || a == 5))
+    {
+        *(a == 4 ? &sCpuTemp : &sFanSpeed) = value;
+    }
+    else if (strcmp(verb, "battery") == 0 && n == 2 && strcmp(word, "none") == 0)
+    {
+        sBatteryAvailable = 0;
+    }
+    else if (strcmp(verb, "battery") == 0)
+    {
+        BatteryStatus status;
+        if (sscanf(command, "%*s %d %d %u %d %d", &status.acLineStatus, &status.chargeStatus, &status.addInfoFlags,
+                &status.lifePercent, &status.lifeTime) != 5)
+        {
+            return RESULT_NOT_OK;
+        }
+        sBattery = status;
+        sBatteryAvailable = 1;
+    }
+    else if (strcmp(verb, "box") == 0 && n == 2 && strcmp(word, "plug") == 0
+        && sscanf(command, "%*s %*s %59s %u %u", text, &a, &b) == 3)
+    {
+        memcpy(sBox.serialNumberText, text, sizeof(text));
+        sBox.serialNumber = a;
+        sBoxAddress = b;
+        sBoxPlugged = 1;
+        queueAddressSwitchEvent(RESULT_OK);
+        queueBoxEvent(2);           /* detected */
+    }
+    else if (strcmp(verb, "box") == 0 && n == 2 && strcmp(word, "unplug") == 0)
+    {
+        sBoxPlugged = 0;
+        queueAddressSwitchEvent(RESULT_NOT_CONNECTED);
+        queueBoxEvent(8);           /* not detected */
+    }
+    else if (strcmp(verb, "box") == 0 && n == 2 && strcmp(word, "address") == 0
+        && sscanf(command, "%*s %*s %u", &a) == 1 && sBoxPlugged)
+    {
+        sBoxAddress = a;
+        queueAddressSwitchEvent(RESULT_OK);
+        queueBoxEvent(1);           /* address changed */
+    }
+    else if (strcmp(verb, "box") == 0 && n == 2 && strcmp(word, "workarea") == 0
+        && sscanf(command, "%*s %*s %lf %u", &distance, &a) == 2)
+    {
+        sBoxDistance = distance;
+        sBoxZone = (int32_t)a;
+        queueBoxEvent(9);           /* WAL update */
+    }
+    else if (strcmp(verb, "box") == 0 && n == 2 && strcmp(word, "event") == 0
+        && sscanf(command, "%*s %*s %u", &a) == 1 && a >= 1 && a <= 9)
+    {
+        queueBoxEvent((int32_t)a);
+    }
+    else if (strcmp(verb, "box") == 0 && n == 2 && strcmp(word, "command") == 0)
+    {
+        snprintf(reply, (size_t)replySize, "%d", sBoxCommand);
+    }
+    else if (strcmp(verb, "card") == 0 && n == 2 && strcmp(word, "none") == 0)
+    {
+        int32_t event = 2;          /* card detached */
+        if (sCardPresent)
+        {
+            push(&sRfidEvents, &event, sizeof(event));
+        }
+        sCardPresent = 0;
+    }
+    else if (strcmp(verb, "card") == 0 && n == 2 && strlen(word) == 16)
+    {
+        int32_t event = 1;          /* card attached */
+        for (int i = 0; i < 8; i++)
+        {
+            if (sscanf(word + 2 * i, "%2x", &a) != 1)
+            {
+                return RESULT_NOT_OK;
+            }
+            sCardUid[i] = (uint8_t)a;
+        }
+        memset(sCardData, 0, sizeof(sCardData));
+        sCardPresent = 1;
+        push(&sRfidEvents, &event, sizeof(event));
+    }
+    else if (strcmp(verb, "rfidled") == 0)
+    {
+        snprintf(reply, (size_t)replySize, "%d", sRfidLed);
+    }
+    else
+    {
+        return simulateOpControl(command, reply, replySize);
+    }
+    return RESULT_OK;
+}
+
 EXPORT int32_t HWApiSimulate(const char *command, char *reply, int32_t replySize)
 {
     if (command == NULL || reply == NULL || replySize <= 0)
@@ -709,7 +1113,7 @@ EXPORT int32_t HWApiSimulate(const char *command, char *reply, int32_t replySize
     }
     reply[0] = '\0';
     lock();
-    int32_t result = simulateOpControl(command, reply, replySize);
+    int32_t result = simulateDevice(command, reply, replySize);
     unlock();
     return result;
 }

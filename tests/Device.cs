@@ -39,6 +39,15 @@ namespace Talteto.HWApi.Tests
 
         public int Count => mReceived.Count;
 
+        // takes the events that the device had queued before the subscription
+        public void Drain()
+        {
+            T e;
+            while (mReceived.TryTake(out e, TimeSpan.FromSeconds(1)))
+            {
+            }
+        }
+
         public T WaitFor(Func<T, bool> match)
         {
             DateTime end = DateTime.Now.AddSeconds(10);

@@ -29,10 +29,14 @@ namespace Talteto.HWApi.Tests
             Assert.Null(OpControls.GetBuzzer("NO_BUZZER"));
             Assert.Null(OpControls.GetHandwheel("JOY1"));
 
-            var keySwitch = OpControls.GetKeySwitch("KS1");
-            Assert.Equal("KS1", keySwitch.Name);
-            keySwitch.Dispose();
-            Assert.Throws<NativeAccessException>(() => keySwitch.Position);
+            // the device has 64 handles: more opens pass only when Dispose closes
+            for (int i = 0; i < 100; i++)
+            {
+                using (var keySwitch = OpControls.GetKeySwitch("KS1"))
+                {
+                    Assert.Equal("KS1", keySwitch.Name);
+                }
+            }
         }
 
         [Fact]
