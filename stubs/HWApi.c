@@ -40,6 +40,7 @@ enum { JOYSTICK = 1, HANDWHEEL, PUSHBUTTON, KEYSWITCH, POTENTIOMETER, ROTARYSWIT
 #define HANDLE_BASE ((int64_t)1 << 32)
 #define TEXT_LEN 60
 #define USER_DATA_SIZE 64
+#define QUEUE_ENTRY_SIZE 304
 
 /* ---- the device ---- */
 
@@ -170,8 +171,7 @@ static struct timespec deadlineIn(int32_t timeoutMs)
 /* one bounded queue; the oldest entry is dropped when it is full */
 typedef struct {
     int count;
-    size_t size;
-    unsigned char entries[MAX_EVENTS][304];
+    unsigned char entries[MAX_EVENTS][QUEUE_ENTRY_SIZE];
 } Queue;
 
 static void push(Queue *queue, const void *entry, size_t size)
@@ -325,7 +325,7 @@ EXPORT int32_t HWApiOpControlsClose(int64_t handle)
 }
 
 /* reads a position, count or range of a control of one type */
-static int32_t readValue(int64_t handle, int type, size_t offset, int32_t *value, size_t size)
+static int32_t readValue(int64_t handle, int type, size_t offset, void *value, size_t size)
 {
     lock();
     Control *c = control(handle, type);
@@ -359,7 +359,7 @@ EXPORT int32_t HWApiOpControlsGetHandwheelInfo2(int64_t handle, HandwheelInfo2 *
 {
     int32_t equipped = 0;
     info->mountLocation = 0;
-    int32_t result = READ(HANDWHEEL, count, (int32_t *)&info->numNotches);
+    int32_t result = READ(HANDWHEEL, count, &info->numNotches);
     if (result == RESULT_OK)
     {
         result = READ(HANDWHEEL, equipped, &equipped);
@@ -477,7 +477,7 @@ EXPORT int32_t HWApiOpControlsGetKeyboardInfo(int64_t handle, KeyboardInfo *info
 
 EXPORT int32_t HWApiOpControlsReadKeyboard(int64_t handle, uint8_t keys[MAX_KEYS / 8])
 {
-    return readValue(handle, KEYBOARD, offsetof(Control, keys), (int32_t *)keys, MAX_KEYS / 8);
+    return readValue(handle, KEYBOARD, offsetof(Control, keys), keys, MAX_KEYS / 8);
 }
 
 EXPORT int32_t HWApiOpControlsReadKeyboardRaw(int64_t handle, uint8_t keys[MAX_KEYS / 8])
@@ -693,7 +693,7 @@ typedef struct { int32_t type; BoxEventData data; } BoxEvent;
 typedef struct { int32_t result; uint32_t address; } AddressSwitchEvent;
 
 static Queue sBoxEvents, sAddressSwitchEvents;
-_Static_assert(sizeof(BoxEvent) <= sizeof(sBoxEvents.entries[0]), "queue entry too small");
+_Static_assert(sizeof(BoxEvent) <= QUEUE_ENTRY_SIZE, "queue entry too small");
 
 /* queues a connection box event of the type (1-9) with the box's data; call with the lock held */
 static void queueBoxEvent(int32_t type)
