@@ -15,7 +15,7 @@ namespace Talteto.HWApi.Implementation
     {
         private readonly static object sEventHandlingLocker = new Object();
         private static List<OpControlsBase> sInstances = new List<OpControlsBase>();
-        private static int sEventThreadReadEventTimeoutMs = 1000;
+        private static readonly int sEventThreadReadEventTimeoutMs = 1000;
         private static Thread sEventThread = null;
 
         private OpControlsType mType;
@@ -106,15 +106,6 @@ namespace Talteto.HWApi.Implementation
         }
 
         /// <summary>
-        /// Get or sets the event read timeout used within the event receiving thread. (Default value: 1000ms)
-        /// </summary>
-        public static int EventThreadReadEventTimeoutMs
-        {
-            get { return sEventThreadReadEventTimeoutMs; }
-            set { sEventThreadReadEventTimeoutMs = value; }
-        }
-
-        /// <summary>
         /// Subscribes an instance to the events of its control; called once per added event handler.
         /// Starts the event thread with the first subscription.
         /// </summary>
@@ -171,7 +162,7 @@ namespace Talteto.HWApi.Implementation
                 {
                     long signalledHandle;
                     NativeMethods.HWApiOpControlsReadEvent2Data evtData;
-                    int timeoutMs = EventThreadReadEventTimeoutMs;
+                    int timeoutMs = sEventThreadReadEventTimeoutMs;
 
                     int result = NativeMethods.HWApiOpControlsReadEvent2Helper(handles, out signalledHandle, out evtData, timeoutMs);
                     switch (result)
