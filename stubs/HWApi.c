@@ -200,7 +200,7 @@ typedef struct {
     uint32_t timestamp;
     union {
         int32_t axes[MAX_AXES];
-        struct { int32_t position, source; } handwheel;
+        struct { int32_t position, source; } handwheel;   /* the wheel's position, whatever the source */
         struct { int32_t position, ledState; } pushElement;
         struct { uint32_t keyCode, keyCodeRaw; int32_t keyState; } key;
         int32_t position;
@@ -966,7 +966,7 @@ static int32_t simulateOpControl(const char *command, char *reply, int32_t reply
     else if (strcmp(verb, "push") == 0 && n == 3 && c->type == HANDWHEEL && c->equipped)
     {
         c->pushbutton = a;
-        event.u.handwheel.position = a;
+        event.u.handwheel.position = c->position;
         event.u.handwheel.source = 2;
     }
     else if (strcmp(verb, "axis") == 0 && n == 4 && c->type == JOYSTICK && a >= 0 && a < c->count)

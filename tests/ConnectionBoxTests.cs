@@ -38,7 +38,16 @@ namespace Talteto.HWApi.Tests
         public void StateChangedOnPlugAddressAndUnplug()
         {
             var events = new Events<ConnectionBoxInfo>();
+            // a handler that unsubscribes itself inside its callback keeps the others served
+            ConnectionBoxEventHandler once = null;
+            once = (sender, info) => Box.StateChanged -= once;
+            Box.StateChanged += once;
             Box.StateChanged += events.Add;
+            // a disposed wrapper gets no more events
+            var disposedBox = (IConnectionBox)Activator.CreateInstance(typeof(HWApi).Assembly.GetType("Talteto.HWApi.Implementation.ConnectionBox"));
+            var ofDisposedBox = new Events<ConnectionBoxInfo>();
+            disposedBox.StateChanged += ofDisposedBox.Add;
+            disposedBox.Dispose();
 
             Device.Simulate("box plug CB-2002 2002 6");
             var e = events.WaitFor(info => info.Connected && info.Address == 6);
@@ -49,6 +58,7 @@ namespace Talteto.HWApi.Tests
             events.WaitFor(info => !info.Connected);
 
             Box.StateChanged -= events.Add;
+            Assert.Equal(0, ofDisposedBox.Count);
             Device.Simulate("box plug CB-98765 98765 3");
         }
 

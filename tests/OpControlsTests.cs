@@ -128,6 +128,7 @@ namespace Talteto.HWApi.Tests
                 var pushbuttons = new Events<IPositionChangedEventArgs<int>>();
                 handwheel.PositionChanged += positions.Add;
                 handwheel.PushbuttonPositionChanged += pushbuttons.Add;
+                pushbuttons.Drain();
                 Device.Simulate("push HW1 0");
                 pushbuttons.WaitFor(e => e.Position == 0);
                 Device.Simulate("set HW1 9");

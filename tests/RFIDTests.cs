@@ -56,6 +56,11 @@ namespace Talteto.HWApi.Tests
             Device.Simulate("card none");
             var events = new Events<RFIDEvent>();
             RFID.StateChanged += events.Add;
+            // a disposed reader gets no more events
+            var disposedRFID = (IRFID)Activator.CreateInstance(typeof(HWApi).Assembly.GetType("Talteto.HWApi.Implementation.RFID"));
+            var ofDisposedRFID = new Events<RFIDEvent>();
+            disposedRFID.StateChanged += ofDisposedRFID.Add;
+            disposedRFID.Dispose();
             events.Drain();
 
             Device.Simulate("card 1112131415161718");
@@ -64,6 +69,7 @@ namespace Talteto.HWApi.Tests
             Assert.Equal(RFIDEventType.CardDetached, events.WaitFor(e => true).Type);
 
             RFID.StateChanged -= events.Add;
+            Assert.Equal(0, ofDisposedRFID.Count);
         }
     }
 }

@@ -44,6 +44,10 @@ namespace Talteto.HWApi.Implementation
         {
             if (!disposedValue)
             {
+                lock (sEventHandlingLocker)
+                {
+                    sInstances.Remove(this);
+                }
                 disposedValue = true;
             }
         }
@@ -303,9 +307,9 @@ namespace Talteto.HWApi.Implementation
 
             lock (sEventHandlingLocker)
             {
-                foreach (RFID instance in sInstances)
+                foreach (RFID instance in sInstances.ToArray())
                 {
-                    foreach (M.RFIDEventHandler handler in instance.mSubscribedEventHandler)
+                    foreach (M.RFIDEventHandler handler in instance.mSubscribedEventHandler.ToArray())
                     {
                         handler.Invoke(instance, evt);
                         sendToListener = true;

@@ -137,7 +137,7 @@ namespace Talteto.HWApi.Implementation
             };
 
             // send event to all subscribers
-            foreach (M.PositionChangedEventHandler handler in mSubscribedPositionChangedEventHandler)
+            foreach (M.PositionChangedEventHandler handler in mSubscribedPositionChangedEventHandler.ToArray())
             {
                 handler.Invoke(this, args);
             }
@@ -150,14 +150,20 @@ namespace Talteto.HWApi.Implementation
         {
             add
             {
-                mSubscribedPositionChangedEventHandler.Add(value);
-                RegisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPositionChangedEventHandler.Add(value);
+                    RegisterInstanceForEvents(this);
+                }
             }
 
             remove
             {
-                mSubscribedPositionChangedEventHandler.Remove(value);
-                UnregisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPositionChangedEventHandler.Remove(value);
+                    UnregisterInstanceForEvents(this);
+                }
             }
         }
 

@@ -90,7 +90,7 @@ namespace Talteto.HWApi.Implementation
             args.Timestamp = evtData.timestamp;
 
             // execute all subscribed event handlers
-            foreach (Interface.OpControls.EmergencyStopStateChangedEventHandler h in mSubscribedStateChangedEventHandler)
+            foreach (Interface.OpControls.EmergencyStopStateChangedEventHandler h in mSubscribedStateChangedEventHandler.ToArray())
             {
                 h(this, args);
             }
@@ -103,14 +103,20 @@ namespace Talteto.HWApi.Implementation
         {
             add
             {
-                mSubscribedStateChangedEventHandler.Add(value);
-                RegisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedStateChangedEventHandler.Add(value);
+                    RegisterInstanceForEvents(this);
+                }
 
             }
             remove
             {
-                mSubscribedStateChangedEventHandler.Remove(value);
-                UnregisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedStateChangedEventHandler.Remove(value);
+                    UnregisterInstanceForEvents(this);
+                }
             }
         }
 
@@ -172,7 +178,7 @@ namespace Talteto.HWApi.Implementation
             args.Timestamp = evtData.timestamp;
 
             // execute all subscribed event handlers
-            foreach (Interface.OpControls.EnablingSwitchStateChangedEventHandler h in mSubscribedStateChangedEventHandler)
+            foreach (Interface.OpControls.EnablingSwitchStateChangedEventHandler h in mSubscribedStateChangedEventHandler.ToArray())
             {
                 h(this, args);
             }
@@ -185,14 +191,20 @@ namespace Talteto.HWApi.Implementation
         {
             add
             {
-                mSubscribedStateChangedEventHandler.Add(value);
-                RegisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedStateChangedEventHandler.Add(value);
+                    RegisterInstanceForEvents(this);
+                }
 
             }
             remove
             {
-                mSubscribedStateChangedEventHandler.Remove(value);
-                UnregisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedStateChangedEventHandler.Remove(value);
+                    UnregisterInstanceForEvents(this);
+                }
             }
         }
 
@@ -326,7 +338,7 @@ namespace Talteto.HWApi.Implementation
                 args.Timestamp = evtData.timestamp;
 
                 // execute all subscribed event handlers
-                foreach (Interface.OpControls.PositionChangedEventHandler h in mSubscribedPositionChangedEventHandler)
+                foreach (Interface.OpControls.PositionChangedEventHandler h in mSubscribedPositionChangedEventHandler.ToArray())
                 {
                     h(this, args);
                 }
@@ -336,11 +348,11 @@ namespace Talteto.HWApi.Implementation
             {
                 Interface.OpControls.IPositionChangedEventArgs<int> args = new Interface.OpControls.IPositionChangedEventArgs<int>();
                 args.Name = Name;
-                args.Position = evtData.handwheelEventState.position;
+                args.Position = State.PushbuttonPosition;   // the event holds the wheel position only
                 args.Timestamp = evtData.timestamp;
 
                 // execute all push button of subscribed event handlers
-                foreach (Interface.OpControls.PositionChangedEventHandler h in mSubscribedPushbuttonPositionChangedEventHandler)
+                foreach (Interface.OpControls.PositionChangedEventHandler h in mSubscribedPushbuttonPositionChangedEventHandler.ToArray())
                 {
                     h(this, args);
                 }
@@ -353,14 +365,20 @@ namespace Talteto.HWApi.Implementation
         {
             add
             {
-                mSubscribedPushbuttonPositionChangedEventHandler.Add(value);
-                RegisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPushbuttonPositionChangedEventHandler.Add(value);
+                    RegisterInstanceForEvents(this);
+                }
 
             }
             remove
             {
-                mSubscribedPushbuttonPositionChangedEventHandler.Remove(value);
-                UnregisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPushbuttonPositionChangedEventHandler.Remove(value);
+                    UnregisterInstanceForEvents(this);
+                }
             }
         }
     }  
@@ -464,7 +482,7 @@ namespace Talteto.HWApi.Implementation
             args.Timestamp = evtData.timestamp;
 
             // execute all subscribed event handlers
-            foreach (Interface.OpControls.PositionChangedEventHandler h in mSubscribedPositionChangedEventHandler)
+            foreach (Interface.OpControls.PositionChangedEventHandler h in mSubscribedPositionChangedEventHandler.ToArray())
             {
                 h(this, args);
             }
@@ -475,14 +493,20 @@ namespace Talteto.HWApi.Implementation
         {
             add
             {
-                mSubscribedPositionChangedEventHandler.Add(value);
-                RegisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPositionChangedEventHandler.Add(value);
+                    RegisterInstanceForEvents(this);
+                }
 
             }
             remove
             {
-                mSubscribedPositionChangedEventHandler.Remove(value);
-                UnregisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPositionChangedEventHandler.Remove(value);
+                    UnregisterInstanceForEvents(this);
+                }
             }
         }        
     }
@@ -605,7 +629,7 @@ namespace Talteto.HWApi.Implementation
             args.Timestamp = evtData.timestamp;
 
             // execute all subscribed event handlers
-            foreach (Interface.OpControls.JoystickStateChangedEventHandler h in mSubscribedStateChangedEventHandler)
+            foreach (Interface.OpControls.JoystickStateChangedEventHandler h in mSubscribedStateChangedEventHandler.ToArray())
             {
                 h(this, args);
             }
@@ -616,14 +640,20 @@ namespace Talteto.HWApi.Implementation
         {
             add
             {
-                mSubscribedStateChangedEventHandler.Add(value);
-                RegisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedStateChangedEventHandler.Add(value);
+                    RegisterInstanceForEvents(this);
+                }
 
             }
             remove
             {
-                mSubscribedStateChangedEventHandler.Remove(value);
-                UnregisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedStateChangedEventHandler.Remove(value);
+                    UnregisterInstanceForEvents(this);
+                }
             }
         }        
     }
@@ -761,7 +791,7 @@ namespace Talteto.HWApi.Implementation
             args.Timestamp = evtData.timestamp;
 
             // execute all subscribed event handlers
-            foreach (Interface.OpControls.KeyEventHandler h in mSubscribedKeyEventHandler)
+            foreach (Interface.OpControls.KeyEventHandler h in mSubscribedKeyEventHandler.ToArray())
             {
                 h(this, args);
             }
@@ -772,14 +802,20 @@ namespace Talteto.HWApi.Implementation
         {
             add
             {
-                mSubscribedKeyEventHandler.Add(value);
-                RegisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedKeyEventHandler.Add(value);
+                    RegisterInstanceForEvents(this);
+                }
 
             }
             remove
             {
-                mSubscribedKeyEventHandler.Remove(value);
-                UnregisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedKeyEventHandler.Remove(value);
+                    UnregisterInstanceForEvents(this);
+                }
             }
         }        
     }
@@ -871,7 +907,7 @@ namespace Talteto.HWApi.Implementation
             args.Timestamp = evtData.timestamp;
             
             // execute all subscribed event handlers
-            foreach (Interface.OpControls.PositionChangedEventHandler h in mSubscribedPositionChangedEventHandler)
+            foreach (Interface.OpControls.PositionChangedEventHandler h in mSubscribedPositionChangedEventHandler.ToArray())
             {
                 h(this, args);
             }
@@ -882,14 +918,20 @@ namespace Talteto.HWApi.Implementation
         {
             add
             {
-                mSubscribedPositionChangedEventHandler.Add(value);
-                RegisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPositionChangedEventHandler.Add(value);
+                    RegisterInstanceForEvents(this);
+                }
 
             }
             remove
             {
-                mSubscribedPositionChangedEventHandler.Remove(value);
-                UnregisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPositionChangedEventHandler.Remove(value);
+                    UnregisterInstanceForEvents(this);
+                }
             }
         }        
     }

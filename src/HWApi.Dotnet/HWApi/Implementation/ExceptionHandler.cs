@@ -24,7 +24,7 @@ namespace Talteto.HWApi.Implementation
 
             Trace.TraceError("Exception in HWApi implementation: '{0}'", e.Message);
 
-            throw new Exception(e.Message);
+            throw new Exception(e.Message, e);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Talteto.HWApi.Implementation
     /// </summary>
     internal abstract class OpControlsBase : IOpControlsBase
     {
-        private readonly static object sEventHandlingLocker = new Object();
+        protected readonly static object sEventHandlingLocker = new Object();
         private static List<OpControlsBase> sInstances = new List<OpControlsBase>();
         private static readonly int sEventThreadReadEventTimeoutMs = 1000;
         private static Thread sEventThread = null;

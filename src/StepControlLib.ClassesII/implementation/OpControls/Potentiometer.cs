@@ -95,7 +95,7 @@ namespace Talteto.HWApi.Implementation
                 Timestamp = evtData.timestamp
             };
 
-            foreach (var handler in mSubscribedPositionChangedEventHandler)
+            foreach (var handler in mSubscribedPositionChangedEventHandler.ToArray())
             {
                 handler(this, args);
             }
@@ -105,13 +105,19 @@ namespace Talteto.HWApi.Implementation
         {
             add
             {
-                mSubscribedPositionChangedEventHandler.Add(value);
-                RegisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPositionChangedEventHandler.Add(value);
+                    RegisterInstanceForEvents(this);
+                }
             }
             remove
             {
-                mSubscribedPositionChangedEventHandler.Remove(value);
-                UnregisterInstanceForEvents(this);
+                lock (sEventHandlingLocker)
+                {
+                    mSubscribedPositionChangedEventHandler.Remove(value);
+                    UnregisterInstanceForEvents(this);
+                }
             }
         }
     }

@@ -136,6 +136,10 @@ namespace Talteto.HWApi.Implementation
         {
             if (!disposedValue)
             {
+                lock (sEventHandlingLocker)
+                {
+                    sInstances.Remove(this);
+                }
                 disposedValue = true;
             }
         }
@@ -374,9 +378,9 @@ namespace Talteto.HWApi.Implementation
 
             lock (sEventHandlingLocker)
             {
-                foreach (var instance in sInstances)
+                foreach (var instance in sInstances.ToArray())
                 {
-                    foreach (ConnectionBoxEventHandler handler in instance.mSubscribedEventHandler)
+                    foreach (ConnectionBoxEventHandler handler in instance.mSubscribedEventHandler.ToArray())
                     {
                         handler(instance, eventArgs);
                         handled = true;
@@ -743,7 +747,7 @@ namespace Talteto.HWApi.Implementation
 
             lock (sEventHandlingLocker)
             {
-                foreach (var instance in sInstances)
+                foreach (var instance in sInstances.ToArray())
                 {
                     switch (evtType)
                     {
@@ -751,7 +755,7 @@ namespace Talteto.HWApi.Implementation
                             {
                                 AddressChangedEventArgs eventArgs = null;
                                 //generate EventArgs only once
-                                foreach (ConnectionBoxAddressChangedEventHandler handler in instance.mSubscribedAddressChangedEventHandler)
+                                foreach (ConnectionBoxAddressChangedEventHandler handler in instance.mSubscribedAddressChangedEventHandler.ToArray())
                                 {
                                     if (eventArgs == null)
                                     {
@@ -769,7 +773,7 @@ namespace Talteto.HWApi.Implementation
                             {
                                 DetectedEventArgs eventArgs = null;
                                 //generate EventArgs only once
-                                foreach (ConnectionBoxDetectedEventHandler handler in instance.mSubscribedDetectedEventHandler)
+                                foreach (ConnectionBoxDetectedEventHandler handler in instance.mSubscribedDetectedEventHandler.ToArray())
                                 {
                                     if (eventArgs == null)
                                     {
@@ -787,7 +791,7 @@ namespace Talteto.HWApi.Implementation
                             {
                                 ConnectPossibleEventArgs eventArgs = null;
                                 //generate EventArgs only once
-                                foreach (ConnectionBoxConnectPossibleEventHandler handler in instance.mSubscribedConnectPossibleEventHandler)
+                                foreach (ConnectionBoxConnectPossibleEventHandler handler in instance.mSubscribedConnectPossibleEventHandler.ToArray())
                                 {
                                     if (eventArgs == null)
                                     {
@@ -806,7 +810,7 @@ namespace Talteto.HWApi.Implementation
                             {
                                 ConnectNotPossibleEventArgs eventArgs = null;
                                 //generate EventArgs only once
-                                foreach (ConnectionBoxConnectNotPossibleEventHandler handler in instance.mSubscribedConnectNotPossibleEventHandler)
+                                foreach (ConnectionBoxConnectNotPossibleEventHandler handler in instance.mSubscribedConnectNotPossibleEventHandler.ToArray())
                                 {
                                     if (eventArgs == null)
                                     {
@@ -824,7 +828,7 @@ namespace Talteto.HWApi.Implementation
                             {
                                 ConnectedEventArgs eventArgs = null;
                                 //generate EventArgs only once
-                                foreach (ConnectionBoxConnectedEventHandler handler in instance.mSubscribedConnectedEventHandler)
+                                foreach (ConnectionBoxConnectedEventHandler handler in instance.mSubscribedConnectedEventHandler.ToArray())
                                 {
                                     if (eventArgs == null)
                                     {
@@ -844,7 +848,7 @@ namespace Talteto.HWApi.Implementation
                             {
                                 DisconnectPossibleEventArgs eventArgs = null;
                                 //generate EventArgs only once
-                                foreach (ConnectionBoxDisconnectPossibleEventHandler handler in instance.mSubscribedDisconnectPossibleEventHandler)
+                                foreach (ConnectionBoxDisconnectPossibleEventHandler handler in instance.mSubscribedDisconnectPossibleEventHandler.ToArray())
                                 {
                                     if (eventArgs == null)
                                     {
@@ -862,7 +866,7 @@ namespace Talteto.HWApi.Implementation
                             {
                                 DisconnectNotPossibleEventArgs eventArgs = null;
                                 //generate EventArgs only once
-                                foreach (ConnectionBoxDisconnectNotPossibleEventHandler handler in instance.mSubscribedDisconnectNotPossibleEventHandler)
+                                foreach (ConnectionBoxDisconnectNotPossibleEventHandler handler in instance.mSubscribedDisconnectNotPossibleEventHandler.ToArray())
                                 {
                                     if (eventArgs == null)
                                     {
@@ -880,7 +884,7 @@ namespace Talteto.HWApi.Implementation
                         case 8:
                             {
                                 System.EventArgs eventArgs = new System.EventArgs();
-                                foreach (System.EventHandler handler in instance.mSubscribedNotDetectedEventHandler)
+                                foreach (System.EventHandler handler in instance.mSubscribedNotDetectedEventHandler.ToArray())
                                 {
                                     handler(instance, eventArgs);
                                     handled = true;
@@ -891,7 +895,7 @@ namespace Talteto.HWApi.Implementation
                             {
                                 WalEventArgs eventArgs = null;
                                 //generate EventArgs only once
-                                foreach (ConnectionBoxWalEventHandler handler in instance.mSubscribedWalUpdateEventHandler)
+                                foreach (ConnectionBoxWalEventHandler handler in instance.mSubscribedWalUpdateEventHandler.ToArray())
                                 {
                                     if (eventArgs == null)
                                     {
