@@ -38,26 +38,32 @@ namespace Talteto.HWApi.Tests
         public void StateChangedOnPlugAddressAndUnplug()
         {
             var events = new Events<ConnectionBoxInfo>();
-            // a handler that unsubscribes itself inside its callback keeps the others served
+            Box.StateChanged += events.Add;
+
+            Device.Simulate("box plug CB-2002 2002 6");
+            var e = events.WaitFor(info => info.Connected && info.Address == 6);
+            Assert.Equal((2002u, "CB-2002"), (e.SerialNumber, e.SerialNumberText));
+
+            // a handler that unsubscribes itself inside its callback leaves the next one served,
+            // and a disposed wrapper gets no more events
             ConnectionBoxEventHandler once = null;
             once = (sender, info) => Box.StateChanged -= once;
             Box.StateChanged += once;
-            Box.StateChanged += events.Add;
-            // a disposed wrapper gets no more events
+            var afterOnce = new Events<ConnectionBoxInfo>();
+            Box.StateChanged += afterOnce.Add;
             var disposedBox = (IConnectionBox)Activator.CreateInstance(typeof(HWApi).Assembly.GetType("Talteto.HWApi.Implementation.ConnectionBox"));
             var ofDisposedBox = new Events<ConnectionBoxInfo>();
             disposedBox.StateChanged += ofDisposedBox.Add;
             disposedBox.Dispose();
 
-            Device.Simulate("box plug CB-2002 2002 6");
-            var e = events.WaitFor(info => info.Connected && info.Address == 6);
-            Assert.Equal((2002u, "CB-2002"), (e.SerialNumber, e.SerialNumberText));
             Device.Simulate("box address 7");
             events.WaitFor(info => info.Connected && info.Address == 7 && info.SerialNumber == 2002);
+            afterOnce.WaitFor(info => info.Address == 7);
             Device.Simulate("box unplug");
             events.WaitFor(info => !info.Connected);
 
             Box.StateChanged -= events.Add;
+            Box.StateChanged -= afterOnce.Add;
             Assert.Equal(0, ofDisposedBox.Count);
             Device.Simulate("box plug CB-98765 98765 3");
         }

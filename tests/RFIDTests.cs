@@ -56,12 +56,12 @@ namespace Talteto.HWApi.Tests
             Device.Simulate("card none");
             var events = new Events<RFIDEvent>();
             RFID.StateChanged += events.Add;
+            events.Drain();
             // a disposed reader gets no more events
             var disposedRFID = (IRFID)Activator.CreateInstance(typeof(HWApi).Assembly.GetType("Talteto.HWApi.Implementation.RFID"));
             var ofDisposedRFID = new Events<RFIDEvent>();
             disposedRFID.StateChanged += ofDisposedRFID.Add;
             disposedRFID.Dispose();
-            events.Drain();
 
             Device.Simulate("card 1112131415161718");
             Assert.Equal(RFIDEventType.CardAttached, events.WaitFor(e => true).Type);
