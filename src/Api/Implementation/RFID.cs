@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
-using M = Talteto.HWApi.Interface.RFID;
+using Talteto.HWApi.Interface.RFID;
 
 namespace Talteto.HWApi.Implementation
 {
@@ -10,7 +10,7 @@ namespace Talteto.HWApi.Implementation
     /// "RFID" specific OpControl type implementation.
     /// </summary>
     ///
-    internal class RFID : M.IRFID, IDisposable
+    internal class RFID : IRFID, IDisposable
     {
         private readonly static object sEventHandlingLocker = new Object();
         private static List<RFID> sInstances = new List<RFID>();
@@ -18,11 +18,11 @@ namespace Talteto.HWApi.Implementation
         private static Thread sEventThread = null;
         private static bool sEventHandlersRegistered = false;
 
-        private List<M.RFIDEventHandler> mSubscribedEventHandler;
+        private List<RFIDEventHandler> mSubscribedEventHandler;
 
-        internal class RFIDEventImpl : M.RFIDEvent
+        internal class RFIDEventImpl : RFIDEvent
         {
-            public M.RFIDEventType Type { get; set; }
+            public RFIDEventType Type { get; set; }
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace Talteto.HWApi.Implementation
         {
             lock (sEventHandlingLocker)
             {
-                mSubscribedEventHandler = new List<M.RFIDEventHandler>();
+                mSubscribedEventHandler = new List<RFIDEventHandler>();
                 sInstances.Add(this);
             }
         }
@@ -256,21 +256,21 @@ namespace Talteto.HWApi.Implementation
 
                         // HWAPI_OK
                         case 0:
-                            M.RFIDEventType type;
+                            RFIDEventType type;
                             switch (EventType)
                             {
                                 // card attached
                                 case 1:
-                                    type = M.RFIDEventType.CardAttached;
+                                    type = RFIDEventType.CardAttached;
                                     break;
 
                                 // card detached
                                 case 2:
-                                    type = M.RFIDEventType.CardDetached;
+                                    type = RFIDEventType.CardDetached;
                                     break;
 
                                 default:
-                                    type = M.RFIDEventType.Unknown;
+                                    type = RFIDEventType.Unknown;
                                     break;
                             }
 
@@ -300,7 +300,7 @@ namespace Talteto.HWApi.Implementation
             }
         }
 
-        public static void EventCallback(M.RFIDEventType eventType)
+        public static void EventCallback(RFIDEventType eventType)
         {
             bool sendToListener = false;
             RFIDEventImpl evt = new RFIDEventImpl() { Type = eventType };
@@ -309,7 +309,7 @@ namespace Talteto.HWApi.Implementation
             {
                 foreach (RFID instance in sInstances.ToArray())
                 {
-                    foreach (M.RFIDEventHandler handler in instance.mSubscribedEventHandler.ToArray())
+                    foreach (RFIDEventHandler handler in instance.mSubscribedEventHandler.ToArray())
                     {
                         handler.Invoke(instance, evt);
                         sendToListener = true;
@@ -326,7 +326,7 @@ namespace Talteto.HWApi.Implementation
         /// <summary>
         /// Event listener subscription management
         /// </summary>
-        public event M.RFIDEventHandler StateChanged
+        public event RFIDEventHandler StateChanged
         {
             add
             {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using M = Talteto.HWApi.Interface.OpControls;
+using Talteto.HWApi.Interface.OpControls;
 
 namespace Talteto.HWApi.Implementation
 {
@@ -32,21 +32,21 @@ namespace Talteto.HWApi.Implementation
     ///     - Linux/HwApiAppMeta/Config/joinconf.d/D1-Selectorswitch-FT260.jconf
     /// </summary>
     /// 
-    internal class SelectorSwitch : OpControlsBase, M.ISelectorSwitch
+    internal class SelectorSwitch : OpControlsBase, ISelectorSwitch
     {
         // private fields according to Info parameter
         private int mPosition;
         private int mNumPositions;
 
         // object specific event list
-        private List<M.PositionChangedEventHandler> mSubscribedPositionChangedEventHandler;
+        private List<PositionChangedEventHandler> mSubscribedPositionChangedEventHandler;
 
         public SelectorSwitch()
-            : base(M.OpControlsType.SelectorSwitch)
+            : base(OpControlsType.SelectorSwitch)
         {
             mNumPositions = 0;
             mPosition = 0;
-            mSubscribedPositionChangedEventHandler = new List<M.PositionChangedEventHandler>();
+            mSubscribedPositionChangedEventHandler = new List<PositionChangedEventHandler>();
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace Talteto.HWApi.Implementation
             if (evtData.type != (int)this.Type) return;
 
             // fire position changed event
-            M.IPositionChangedEventArgs<int> args = new M.IPositionChangedEventArgs<int>()
+            IPositionChangedEventArgs<int> args = new IPositionChangedEventArgs<int>()
             {
                 Name = Name,
                 Position = evtData.selectorswitchState.position,
@@ -137,7 +137,7 @@ namespace Talteto.HWApi.Implementation
             };
 
             // send event to all subscribers
-            foreach (M.PositionChangedEventHandler handler in mSubscribedPositionChangedEventHandler.ToArray())
+            foreach (PositionChangedEventHandler handler in mSubscribedPositionChangedEventHandler.ToArray())
             {
                 handler.Invoke(this, args);
             }
@@ -146,7 +146,7 @@ namespace Talteto.HWApi.Implementation
         /// <summary>
         /// Event listener subscription management
         /// </summary>
-        public event M.PositionChangedEventHandler PositionChanged
+        public event PositionChangedEventHandler PositionChanged
         {
             add
             {

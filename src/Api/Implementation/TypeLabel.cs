@@ -1,9 +1,9 @@
 using System;
-using M = Talteto.HWApi.Interface.TypeLabel;
+using Talteto.HWApi.Interface.TypeLabel;
 
 namespace Talteto.HWApi.Implementation
 {
-    internal class DeviceInfoImpl : M.DeviceInfo
+    internal class DeviceInfoImpl : DeviceInfo
     {
         public string DeviceName { get; set; }
         public string SerialNumberText { get; set; }
@@ -17,9 +17,9 @@ namespace Talteto.HWApi.Implementation
     /// <summary>
     /// The TypeLabel class provides informations of the device's type plate
     /// </summary>
-    public class TypeLabel : M.ITypeLabel
+    public class TypeLabel : ITypeLabel
     {
-        public M.DeviceInfo GetDeviceInfo()
+        public DeviceInfo GetDeviceInfo()
         {
             DeviceInfoImpl deviceInfo = null;
             NativeMethods.TypePltDeviceInfo cDeviceInfo = new NativeMethods.TypePltDeviceInfo();

@@ -1,5 +1,3 @@
-using M = Talteto.HWApi.Interface;
-
 namespace Talteto.HWApi.Interface
 {
     /// <summary>
@@ -12,22 +10,22 @@ namespace Talteto.HWApi.Interface
         /// <summary>
         /// Get operator controls object
         /// </summary>
-        M.OpControls.IOpControls OpControls { get; }
+        OpControls.IOpControls OpControls { get; }
 
         /// <summary>
         /// Get type label object
         /// </summary>
-        M.TypeLabel.ITypeLabel TypeLabel { get; }
+        TypeLabel.ITypeLabel TypeLabel { get; }
 
         /// <summary>
         /// Get diag object
         /// </summary>
-        M.Diag.IDiag Diag { get; }
+        Diag.IDiag Diag { get; }
 
         /// <summary>
         /// Get connection box object
         /// </summary>
-        M.ConnectionBox.IConnectionBox ConnectionBox { get; }
+        ConnectionBox.IConnectionBox ConnectionBox { get; }
     }
 
     /// <summary>
@@ -40,6 +38,6 @@ namespace Talteto.HWApi.Interface
         /// <summary>
         /// Get RFID object
         /// </summary>
-        M.RFID.IRFID RFID { get; }
+        RFID.IRFID RFID { get; }
     }
 }

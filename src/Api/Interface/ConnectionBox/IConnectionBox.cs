@@ -1,5 +1,4 @@
 using System;
-using M = Talteto.HWApi.Interface.ConnectionBox;
 
 namespace Talteto.HWApi.Interface.ConnectionBox
 {
@@ -21,12 +20,12 @@ namespace Talteto.HWApi.Interface.ConnectionBox
         /// Gets the connected information
         /// </summary>
         [Obsolete("Use IConnectionBox3.Info property instead!")]
-        M.ConnectionBoxInfo GetInfo();
+        ConnectionBoxInfo GetInfo();
 
         /// <summary>
         /// Event raised when connection is changed
         /// </summary>
-        event M.ConnectionBoxEventHandler StateChanged;
+        event ConnectionBoxEventHandler StateChanged;
     }
 
     /// <summary>
@@ -67,14 +66,14 @@ namespace Talteto.HWApi.Interface.ConnectionBox
         /// <summary>
         /// Event raised when address is changed
         /// </summary>
-        event M.ConnectionBoxAddressChangedEventHandler AddressChanged;
+        event ConnectionBoxAddressChangedEventHandler AddressChanged;
 
         /// <summary>
         /// Event raised when connection box is detected on connection box bus
         /// </summary>
         /// <remarks> Function no longer supported in subordinate layer</remarks>
         [Obsolete("Function no longer supported in subordinate layer")]
-        event M.ConnectionBoxDetectedEventHandler Detected;
+        event ConnectionBoxDetectedEventHandler Detected;
 
         /// <summary>
         /// Event raised when connection box is not/no longer detected on connection box bus
@@ -88,35 +87,35 @@ namespace Talteto.HWApi.Interface.ConnectionBox
         /// </summary>
         /// <remarks> Function no longer supported in subordinate layer</remarks>
         [Obsolete("Function no longer supported in subordinate layer")]
-        event M.ConnectionBoxConnectPossibleEventHandler ConnectPossible;
+        event ConnectionBoxConnectPossibleEventHandler ConnectPossible;
 
         /// <summary>
         /// Event raised when connect is not possible
         /// </summary>
         /// <remarks> Function no longer supported in subordinate layer</remarks>
         [Obsolete("Function no longer supported in subordinate layer")]
-        event M.ConnectionBoxConnectNotPossibleEventHandler ConnectNotPossible;
+        event ConnectionBoxConnectNotPossibleEventHandler ConnectNotPossible;
 
         /// <summary>
         /// Event raised when connection was successful
         /// </summary>
         /// <remarks> Function no longer supported in subordinate layer</remarks>
         [Obsolete("Function no longer supported in subordinate layer")]
-        event M.ConnectionBoxConnectedEventHandler Connected;
+        event ConnectionBoxConnectedEventHandler Connected;
 
         /// <summary>
         /// Event raised when disconnect is possible
         /// </summary>
         /// <remarks> Function no longer supported in subordinate layer</remarks>
         [Obsolete("Function no longer supported in subordinate layer")]
-        event M.ConnectionBoxDisconnectPossibleEventHandler DisconnectPossible;
+        event ConnectionBoxDisconnectPossibleEventHandler DisconnectPossible;
 
         /// <summary>
         /// Event raised when disconnect is not possible
         /// </summary>
         /// <remarks> Function no longer supported in subordinate layer</remarks>
         [Obsolete("Function no longer supported in subordinate layer")]
-        event M.ConnectionBoxDisconnectNotPossibleEventHandler DisconnectNotPossible;
+        event ConnectionBoxDisconnectNotPossibleEventHandler DisconnectNotPossible;
 
         IConnectionBoxWorkArea WorkArea { get; }
     }
@@ -134,7 +133,7 @@ namespace Talteto.HWApi.Interface.ConnectionBox
         /// </summary>
         IConnectionBoxInfo Info { get; }
 
-        event M.ConnectionBoxWalEventHandler WalUpdate;
+        event ConnectionBoxWalEventHandler WalUpdate;
 
         IConnectionBoxWorkArea WorkArea { get; }
     }

@@ -1,5 +1,3 @@
-using M = Talteto.HWApi.Interface.Diag;
-
 namespace Talteto.HWApi.Interface.Diag
 {
     public enum BatteryAcLineStatus
@@ -67,6 +65,6 @@ namespace Talteto.HWApi.Interface.Diag
         /// Get battery status
         /// </summary>
         /// <returns>BatteryStatus objtect with battery infromation</returns>
-        M.BatteryStatus GetBatteryStatus();
+        BatteryStatus GetBatteryStatus();
     }
 }

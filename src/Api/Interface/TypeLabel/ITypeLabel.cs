@@ -1,5 +1,3 @@
-using M = Talteto.HWApi.Interface.TypeLabel;
-
 namespace Talteto.HWApi.Interface.TypeLabel
 {
     /// <summary>
@@ -10,6 +8,6 @@ namespace Talteto.HWApi.Interface.TypeLabel
         /// <summary>
         /// Get device info
         /// </summary>
-        M.DeviceInfo GetDeviceInfo();
+        DeviceInfo GetDeviceInfo();
     }
 }
