@@ -204,11 +204,11 @@ namespace Talteto.HWApi.Implementation
             switch (state)
             {
                 case Interface.OpControls.LedState.Off:
-                    ledState = 0;
+                    ledState = NativeMethods.cRFIDLedStateOff;
                     break;
 
                 case Interface.OpControls.LedState.On:
-                    ledState = 1;
+                    ledState = NativeMethods.cRFIDLedStateOn;
                     break;
 
                 default:
@@ -250,22 +250,22 @@ namespace Talteto.HWApi.Implementation
                     switch (Result)
                     {
                         // HWAPI_NO_MSG
-                        case -4:
+                        case NativeMethods.cHWApiResultTimeout:
                             Trace.TraceInformation("HWApiRFIDGetEvent timeout ({0}ms)", Timeout);
                             break;
 
                         // HWAPI_OK
-                        case 0:
+                        case NativeMethods.cHWApiResultOk:
                             RFIDEventType type;
                             switch (EventType)
                             {
                                 // card attached
-                                case 1:
+                                case NativeMethods.cRFIDEventCardAttached:
                                     type = RFIDEventType.CardAttached;
                                     break;
 
                                 // card detached
-                                case 2:
+                                case NativeMethods.cRFIDEventCardDetached:
                                     type = RFIDEventType.CardDetached;
                                     break;
 

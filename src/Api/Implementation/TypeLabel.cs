@@ -23,7 +23,7 @@ namespace Talteto.HWApi.Implementation
         {
             DeviceInfoImpl deviceInfo = null;
             NativeMethods.TypePltDeviceInfo cDeviceInfo = new NativeMethods.TypePltDeviceInfo();
-            int Result = NativeMethods.HWApiTypeLabelGetDeviceInfo(0, ref cDeviceInfo);
+            int Result = NativeMethods.HWApiTypeLabelGetDeviceInfo(NativeMethods.cTypePltDeviceBase, ref cDeviceInfo);
             if (Result == 0)
             {
                 deviceInfo = new DeviceInfoImpl();

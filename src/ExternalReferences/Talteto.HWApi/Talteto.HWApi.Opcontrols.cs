@@ -124,9 +124,9 @@ namespace Talteto.HWApi.Implementation
         {
             switch (hwapiEmergencyStopState)
             {
-                case 0:
+                case NativeMethods.cHWApiOpControlsEmergencystopPositionOk:
                     return Interface.OpControls.EmergencyStopState.Ok;
-                case 1:
+                case NativeMethods.cHWApiOpControlsEmergencystopPositionAlarm:
                     return Interface.OpControls.EmergencyStopState.Alarm;
                 default:
                     throw new InvalidValueException(new Exception(string.Format("Invalid hwapi value {0} at emergency stop", hwapiEmergencyStopState)));
@@ -212,11 +212,11 @@ namespace Talteto.HWApi.Implementation
         {
             switch (hwapiEnablingSwitchState)
             {
-                case 0:
+                case NativeMethods.cHWApiOpControlsEnablingSwitchPositionNeutral:
                     return Interface.OpControls.EnablingSwitchState.Neutral;
-                case 1:
+                case NativeMethods.cHWApiOpControlsEnablingSwitchPositionEnable:
                     return Interface.OpControls.EnablingSwitchState.Enable;
-                case 2:
+                case NativeMethods.cHWApiOpControlsEnablingSwitchPositionPanic:
                     return Interface.OpControls.EnablingSwitchState.Panic;
                 default:
                     throw new InvalidValueException(new Exception(string.Format("Invalid hwapi value {0} at enabling switch", hwapiEnablingSwitchState)));
@@ -330,7 +330,7 @@ namespace Talteto.HWApi.Implementation
             if (evtData.type != (int)Type) return;  // not our type of OpControls
 
             // handwheel position changed
-            if ((evtData.handwheelEventState.source & 1) != 0)
+            if ((evtData.handwheelEventState.source & NativeMethods.cHWApiEventSourceFlagHandwheel) != 0)
             {
                 Interface.OpControls.IPositionChangedEventArgs<int> args = new Interface.OpControls.IPositionChangedEventArgs<int>();
                 args.Name = Name;
@@ -344,7 +344,7 @@ namespace Talteto.HWApi.Implementation
                 }
             }
             // push button position changed
-            if ((evtData.handwheelEventState.source & 2) != 0)
+            if ((evtData.handwheelEventState.source & NativeMethods.cHWApiEventSourceFlagPushbutton) != 0)
             {
                 Interface.OpControls.IPositionChangedEventArgs<int> args = new Interface.OpControls.IPositionChangedEventArgs<int>();
                 args.Name = Name;
@@ -596,7 +596,7 @@ namespace Talteto.HWApi.Implementation
                     for(int i = 0; i < mNumAxes; i++)
                     {
                         mRanges[i] = new JoystickRangeImpl();
-                        if (i < 6)
+                        if (i < NativeMethods.cHWApiOpControlsMaxJoystickAxes)
                         {
                             mRanges[i].MinValue = joystickInfo.opcontrolsInfo[i].min;
                             mRanges[i].MaxValue = joystickInfo.opcontrolsInfo[i].max;
@@ -703,7 +703,7 @@ namespace Talteto.HWApi.Implementation
                 if (status == 0)
                 {
                     // update cached state with hwapi state
-                    for (int key = 0; (key < mNumKeys) && (key < 128); key++)
+                    for (int key = 0; (key < mNumKeys) && (key < NativeMethods.cHWApiOpControlsMaxKeyboardKeys); key++)
                     {
                         byte mask = (byte)(1 << (key % 8));
                         if ((keyboardState.keyCode[key / 8] & mask) != 0)
@@ -740,9 +740,9 @@ namespace Talteto.HWApi.Implementation
                 int status = NativeMethods.HWApiOpControlsGetKeyboardInfoHelper(Handle, ref keyboardInfo);
                 if (status == 0)
                 {
-                    if (keyboardInfo.numKeys > 128)
+                    if (keyboardInfo.numKeys > NativeMethods.cHWApiOpControlsMaxKeyboardKeys)
                     {
-                        keyboardInfo.numKeys = 128;
+                        keyboardInfo.numKeys = NativeMethods.cHWApiOpControlsMaxKeyboardKeys;
                     }
                     this.mNumKeys = keyboardInfo.numKeys;
                     this.mKeyCodes = new uint[mNumKeys];
@@ -769,7 +769,7 @@ namespace Talteto.HWApi.Implementation
 
         private Interface.OpControls.KeyState HWApiKeyStateToKeyState(int hwapiKeyState)
         {
-            if (hwapiKeyState == 1)
+            if (hwapiKeyState == NativeMethods.cHWApiOpControlsKeyStatePressed)
             {
                 return Interface.OpControls.KeyState.Pressed;
             }
@@ -995,9 +995,9 @@ namespace Talteto.HWApi.Implementation
                 int status = NativeMethods.HWApiOpControlsGetLED((uint)mIndex, ref state);
                 switch(status)
                 {
-                    case -6:
+                    case NativeMethods.cHWApiResultNotEquipped:
                         throw new NotEquippedException(new Exception(string.Format("LED {0} not equipped", mIndex)));
-                    case 0:
+                    case NativeMethods.cHWApiResultOk:
                         break;
                     default:
                         throw new NativeAccessException(new Exception(string.Format("HWApiOpControlsGetLED failed with {0}", status)));
@@ -1012,9 +1012,9 @@ namespace Talteto.HWApi.Implementation
                 int status = NativeMethods.HWApiOpControlsSetLED((uint)mIndex, state);
                 switch(status)
                 {
-                    case -6:
+                    case NativeMethods.cHWApiResultNotEquipped:
                         throw new NotEquippedException(new Exception(string.Format("LED {0} not equipped", mIndex)));
-                    case 0: 
+                    case NativeMethods.cHWApiResultOk:
                         mState = value;
                         break;
                     default:

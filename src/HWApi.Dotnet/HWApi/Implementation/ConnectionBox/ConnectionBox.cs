@@ -70,12 +70,12 @@ namespace Talteto.HWApi.Implementation
                     retv.Address = address;
                     retv.Connected = true;
                 }
-                else if (ret != -7) //not connected
+                else if (ret != NativeMethods.cHWApiResultNotConnected) //not connected
                 {
                     throw new NativeAccessException(new Exception(string.Format("HWApiConnectionBoxGetAddressSwitch failed with {0}", ret)));
                 }
             }
-            else if (ret != -7) //not connected
+            else if (ret != NativeMethods.cHWApiResultNotConnected) //not connected
             {
                 throw new NativeAccessException(new Exception(string.Format("HWApiConnectionBoxGetDeviceInfo failed with {0}", ret)));
             }
@@ -160,7 +160,7 @@ namespace Talteto.HWApi.Implementation
         /// </summary>
         public void Connect()
         {
-            int command = 1;
+            int command = NativeMethods.cHWApiConnectionBoxCommandConnect;
             int ret = NativeMethods.HWApiConnectionBoxSetCommand(command);
             if (ret != 0)
             {
@@ -173,7 +173,7 @@ namespace Talteto.HWApi.Implementation
         /// </summary>
         public void Disconnect()
         {
-            int command = 2;
+            int command = NativeMethods.cHWApiConnectionBoxCommandDisconnect;
             int ret = NativeMethods.HWApiConnectionBoxSetCommand(command);
             if (ret != 0)
             {
@@ -186,7 +186,7 @@ namespace Talteto.HWApi.Implementation
         /// </summary>
         public void Cancel()
         {
-            int command = 3;
+            int command = NativeMethods.cHWApiConnectionBoxCommandCancel;
             int ret = NativeMethods.HWApiConnectionBoxSetCommand(command);
             if (ret != 0)
             {
@@ -209,7 +209,7 @@ namespace Talteto.HWApi.Implementation
                 {
                     retv = true;
                 }
-                else if (ret == -7) //not connected
+                else if (ret == NativeMethods.cHWApiResultNotConnected) //not connected
                 {
                     retv = false;
                 }
@@ -260,13 +260,13 @@ namespace Talteto.HWApi.Implementation
                     retv.Distance = distance;
                     switch (zone)
                     {
-                        case 1:
+                        case NativeMethods.cConnectionBoxWorkAreaZoneNormal:
                             retv.Zone = ConnectionBoxWorkAreaZone.Normal;
                             break;
-                        case 2:
+                        case NativeMethods.cConnectionBoxWorkAreaZoneWarning:
                             retv.Zone = ConnectionBoxWorkAreaZone.Warning;
                             break;
-                        case 3:
+                        case NativeMethods.cConnectionBoxWorkAreaZoneAlarm:
                             retv.Zone = ConnectionBoxWorkAreaZone.Alarm;
                             break;
                         default:
@@ -313,11 +313,11 @@ namespace Talteto.HWApi.Implementation
                     UInt32 address = 0;
                     int timeoutMs = EventThreadReadEventTimeoutMs;
                     ret = NativeMethods.HWApiConnectionBoxGetAddressSwitchEvent(timeoutMs, ref address);
-                    if (ret == -7) //not connected
+                    if (ret == NativeMethods.cHWApiResultNotConnected) //not connected
                     {
                         AddressSwitchEventCallback(false, 0, string.Empty, address);
                     }
-                    else if (ret == -4) //timeout
+                    else if (ret == NativeMethods.cHWApiResultTimeout) //timeout
                     {
                         Trace.TraceInformation("HWApiConnectionBoxGetAddressSwitchEvent timeout ({0}ms)", timeoutMs);
                     }
@@ -692,7 +692,7 @@ namespace Talteto.HWApi.Implementation
                     {
                         EventCallback(evtType, evtData);
                     }
-                    else if (ret == -4) //timeout
+                    else if (ret == NativeMethods.cHWApiResultTimeout) //timeout
                     {
                         Trace.TraceInformation("HWApiConnectionBoxGetEvent timeout ({0}ms)", timeoutMs);
                     }
@@ -727,7 +727,7 @@ namespace Talteto.HWApi.Implementation
         {
             switch (evtType)
             {
-                case 1:
+                case NativeMethods.cHWApiConnectionBoxEventAddressChanged:
                     return "AddressChanged";
                 default:
                     return string.Format("event{0}", evtType);
@@ -751,7 +751,7 @@ namespace Talteto.HWApi.Implementation
                 {
                     switch (evtType)
                     {
-                        case 1:
+                        case NativeMethods.cHWApiConnectionBoxEventAddressChanged:
                             {
                                 AddressChangedEventArgs eventArgs = null;
                                 //generate EventArgs only once
@@ -769,7 +769,7 @@ namespace Talteto.HWApi.Implementation
                                 }
                             }
                             break;
-                        case 2:
+                        case NativeMethods.cHWApiConnectionBoxEventDetected:
                             {
                                 DetectedEventArgs eventArgs = null;
                                 //generate EventArgs only once
@@ -787,7 +787,7 @@ namespace Talteto.HWApi.Implementation
                                 }
                             }
                             break;
-                        case 3:
+                        case NativeMethods.cHWApiConnectionBoxEventConnectPossible:
                             {
                                 ConnectPossibleEventArgs eventArgs = null;
                                 //generate EventArgs only once
@@ -806,7 +806,7 @@ namespace Talteto.HWApi.Implementation
                                 }
                             }
                             break;
-                        case 4:
+                        case NativeMethods.cHWApiConnectionBoxEventConnectNotPossible:
                             {
                                 ConnectNotPossibleEventArgs eventArgs = null;
                                 //generate EventArgs only once
@@ -824,7 +824,7 @@ namespace Talteto.HWApi.Implementation
                                 }
                             }
                             break;
-                        case 5:
+                        case NativeMethods.cHWApiConnectionBoxEventConnected:
                             {
                                 ConnectedEventArgs eventArgs = null;
                                 //generate EventArgs only once
@@ -844,7 +844,7 @@ namespace Talteto.HWApi.Implementation
                                 }
                             }
                             break;
-                        case 6:
+                        case NativeMethods.cHWApiConnectionBoxEventDisconnectPossible:
                             {
                                 DisconnectPossibleEventArgs eventArgs = null;
                                 //generate EventArgs only once
@@ -862,7 +862,7 @@ namespace Talteto.HWApi.Implementation
                                 }
                             }
                             break;
-                        case 7:
+                        case NativeMethods.cHWApiConnectionBoxEventDisconnectNotPossible:
                             {
                                 DisconnectNotPossibleEventArgs eventArgs = null;
                                 //generate EventArgs only once
@@ -881,7 +881,7 @@ namespace Talteto.HWApi.Implementation
                                 }
                             }
                             break;
-                        case 8:
+                        case NativeMethods.cHWApiConnectionBoxEventNotDetected:
                             {
                                 System.EventArgs eventArgs = new System.EventArgs();
                                 foreach (System.EventHandler handler in instance.mSubscribedNotDetectedEventHandler.ToArray())
@@ -891,7 +891,7 @@ namespace Talteto.HWApi.Implementation
                                 }
                             }
                             break;
-                        case 9:
+                        case NativeMethods.cHWApiConnectionBoxEventWalUpdate:
                             {
                                 WalEventArgs eventArgs = null;
                                 //generate EventArgs only once
@@ -902,13 +902,13 @@ namespace Talteto.HWApi.Implementation
                                         ConnectionBoxWorkAreaZone zone = ConnectionBoxWorkAreaZone.Unkown;
                                         switch (evtData.walUpdate.zone)
                                         {
-                                            case 1:
+                                            case NativeMethods.cConnectionBoxWorkAreaZoneNormal:
                                                 zone = ConnectionBoxWorkAreaZone.Normal;
                                                 break;
-                                            case 2:
+                                            case NativeMethods.cConnectionBoxWorkAreaZoneWarning:
                                                 zone = ConnectionBoxWorkAreaZone.Warning;
                                                 break;
-                                            case 3:
+                                            case NativeMethods.cConnectionBoxWorkAreaZoneAlarm:
                                                 zone = ConnectionBoxWorkAreaZone.Alarm;
                                                 break;
                                         }

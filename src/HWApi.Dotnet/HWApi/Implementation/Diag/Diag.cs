@@ -17,10 +17,10 @@ namespace Talteto.HWApi.Implementation
             {
                 int retv = 0;
 
-                int ret = NativeMethods.HWApiDiagGetSensor(4u, ref retv);
+                int ret = NativeMethods.HWApiDiagGetSensor(NativeMethods.HWApiDiagSensorCpuTemp, ref retv);
                 if (ret != 0)
                 {
-                    throw new NativeAccessException(new Exception(string.Format("HWApiDiagGetSensor for {0} failed with {1}", 4u, ret)));
+                    throw new NativeAccessException(new Exception(string.Format("HWApiDiagGetSensor for {0} failed with {1}", NativeMethods.HWApiDiagSensorCpuTemp, ret)));
                 }
 
                 return retv;
@@ -36,10 +36,10 @@ namespace Talteto.HWApi.Implementation
             {
                 int retv = 0;
 
-                int ret = NativeMethods.HWApiDiagGetSensor(5u, ref retv);
+                int ret = NativeMethods.HWApiDiagGetSensor(NativeMethods.HWApiDiagSensorFanSpeed, ref retv);
                 if (ret != 0)
                 {
-                    throw new NativeAccessException(new Exception(string.Format("HWApiDiagGetSensor for {0} failed with {1}", 5u, ret)));
+                    throw new NativeAccessException(new Exception(string.Format("HWApiDiagGetSensor for {0} failed with {1}", NativeMethods.HWApiDiagSensorFanSpeed, ret)));
                 }
 
                 return retv;
@@ -59,7 +59,7 @@ namespace Talteto.HWApi.Implementation
                 {
                     return true;
                 }
-                else if (ret == -6) // not available;
+                else if (ret == NativeMethods.cHWApiResultNotEquipped) // not available;
                 {
                     return false;
                 }
@@ -85,10 +85,10 @@ namespace Talteto.HWApi.Implementation
 
                 switch (status.acLineStatus)
                 {
-                    case 0:
+                    case NativeMethods.HWApiDiagBatteryAcLineStatusOffline:
                         retv.AcLineStatus = BatteryAcLineStatus.Offline;
                         break;
-                    case 1:
+                    case NativeMethods.HWApiDiagBatteryAcLineStatusOnline:
                         retv.AcLineStatus = BatteryAcLineStatus.Online;
                         break;
                     default:
@@ -97,23 +97,23 @@ namespace Talteto.HWApi.Implementation
                 }
                 switch (status.chargeStatus)
                 {
-                    case 1:
+                    case NativeMethods.HWApiDiagBatteryChargeStatusHigh:
                         retv.ChargeStatus = BatteryChargeStatus.High;
                         break;
-                    case 2:
+                    case NativeMethods.HWApiDiagBatteryChargeStatusMiddle:
                         retv.ChargeStatus = BatteryChargeStatus.Middle;
                         break;
-                    case 3:
+                    case NativeMethods.HWApiDiagBatteryChargeStatusLow:
                         retv.ChargeStatus = BatteryChargeStatus.Low;
                         break;
-                    case 4:
+                    case NativeMethods.HWApiDiagBatteryChargeStatusCritical:
                         retv.ChargeStatus = BatteryChargeStatus.Critical;
                         break;
                     default:
                         retv.ChargeStatus = BatteryChargeStatus.Unknown;
                         break;
                 }
-                retv.IsCharging = (status.addInfoFlags & 1u) != 0;
+                retv.IsCharging = (status.addInfoFlags & NativeMethods.HWApiDiagBatteryStatusAddInfoFlagCharging) != 0;
                 retv.LifePercent = status.lifePercent;
                 retv.LifeTime = status.lifeTime;
             }
