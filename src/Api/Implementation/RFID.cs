@@ -92,7 +92,7 @@ namespace Talteto.HWApi.Implementation
         {
             get
             {
-                byte[] Uid = new byte[8];
+                byte[] Uid = new byte[NativeMethods.cRFIDUidLen];
                 NativeMethods.HWApiRFIDUid cUid = new NativeMethods.HWApiRFIDUid();
                 int Result = NativeMethods.HWApiRFIDGetUid(ref cUid);
                 if (Result != 0)

@@ -309,7 +309,7 @@ namespace Talteto.HWApi.Implementation
                 if (status == 0)
                 {
                     // store pushbuttonavailable flag
-                    this.mPushbuttonAvailable = (handwheelInfo.pushbuttonAvailable == 0) ? false : true;
+                    this.mPushbuttonAvailable = handwheelInfo.pushbuttonAvailable != 0;
                 }
                 else
                 {

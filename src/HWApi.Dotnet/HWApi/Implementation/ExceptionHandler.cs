@@ -13,9 +13,7 @@ namespace Talteto.HWApi.Implementation
         /// </summary>
         public static void HandleException(Exception e)
         {
-            var e2 = e as NativeAccessException;
-
-            if (e2 != null)
+            if (e is NativeAccessException)
             {
                 Trace.TraceInformation("NativeAccessException: '{0}'", e.Message);
 

@@ -47,7 +47,7 @@ namespace Talteto.HWApi.Implementation
 
         /* DOCS-NATIVEMETHODSKEYBOARD */
         public const int cHWApiOpControlsMaxKeyboardKeys = 128;                /* max. number of keys */
-        public const int cHWApiOpControlseyboardBitmapBytes = 16;              /* (cHWApiOpControlsMaxKeyboardKeys + 7) / 8 */
+        public const int cHWApiOpControlsKeyboardBitmapBytes = 16;             /* (cHWApiOpControlsMaxKeyboardKeys + 7) / 8 */
         public const int cHWApiOpControlsKeyStateReleased = 0;                 /* key released */
         public const int cHWApiOpControlsKeyStatePressed = 1;                   /* key pressed */
 
@@ -397,7 +397,7 @@ namespace Talteto.HWApi.Implementation
 
                 result = NativeMethods.HWApiOpControlsOpen(name, ref handle32);
 
-                if (result == cHWApiResultOk) handle64 = (long)handle32;
+                if (result == cHWApiResultOk) handle64 = handle32;
             }
 
             return result;
@@ -900,7 +900,7 @@ namespace Talteto.HWApi.Implementation
             out HWApiOpControlsReadEvent2Data evtData, Int32 timeoutMs)
         {
             /* Init out values */
-            signalledHandle64 = (long)cHWApiResultNotOk;
+            signalledHandle64 = cHWApiResultNotOk;
             evtData = new HWApiOpControlsReadEvent2Data();
             evtData.type = (int)HWApiOpControlEventsTypes.cHWApiOpControlsEventTypeNone;
             evtData.timestamp = 0;
@@ -927,7 +927,7 @@ namespace Talteto.HWApi.Implementation
                 result = NativeMethods.HWApiOpControlsReadEvent2(handle32List, (uint)handle32List.Length, ref handle32, 
                     ref evtData, (uint)evtDataBufSize, timeoutMs);
 
-                if (result == cHWApiResultOk) signalledHandle64 = (long)handle32;
+                if (result == cHWApiResultOk) signalledHandle64 = handle32;
             }
 
             return result;
@@ -964,7 +964,7 @@ namespace Talteto.HWApi.Implementation
         }
 
         [StructLayout(LayoutKind.Sequential)]
-        public struct StrPlcaceholder60BytesLong
+        public struct StrPlaceholder60BytesLong
         {
             [MarshalAs(UnmanagedType.U4)]
             public UInt32 int0;
@@ -1002,9 +1002,9 @@ namespace Talteto.HWApi.Implementation
         public struct TypePltDeviceInfoWithPlaceholderStr
         {
             [MarshalAs(UnmanagedType.Struct)]
-            public StrPlcaceholder60BytesLong name;
+            public StrPlaceholder60BytesLong name;
             [MarshalAs(UnmanagedType.Struct)]
-            public StrPlcaceholder60BytesLong serialNumberText;
+            public StrPlaceholder60BytesLong serialNumberText;
             [MarshalAs(UnmanagedType.U4)]
             public UInt32 ibnTime;
             [MarshalAs(UnmanagedType.U4)]
@@ -1133,7 +1133,7 @@ namespace Talteto.HWApi.Implementation
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsKeyboardState
         {
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = cHWApiOpControlseyboardBitmapBytes)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = cHWApiOpControlsKeyboardBitmapBytes)]
             public byte[] keyCode;   /* Bitmaps; HW_API_OP_CONTROLS_KEY_CODE_xxx */
         }
 
