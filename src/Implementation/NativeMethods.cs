@@ -8,10 +8,10 @@ using Talteto.HWApi.Interface.OpControls;
 
 namespace Talteto.HWApi.Implementation
 {
-    /* DOCS-NATIVEMETHODSCOMMON */
+    /* Native HWApi.dll functions, constants and structs */
     internal class NativeMethods
     {
-        /* DOCS-NATIVEMETHODSRESULTCONSTANTS */
+        /* Result codes */
         public const int cHWApiResultOk = 0;
         public const int cHWApiResultNotOk = -1;
         public const int cHWApiResultTimeout = -4;
@@ -20,38 +20,38 @@ namespace Talteto.HWApi.Implementation
 
         public const string HWApiDllName = "HWApi.dll";   // The name of the DLL
 
-        /* DOCS-NATIVEMETHODSTYPELABEL */
+        /* Type label */
         public const int cTypePltDeviceBase = 0;
         private const int cTypePltTextLen = 60;
 
-        /* DOCS-NATIVEMETHODSOPCONTROLS */
+        /* Operator controls */
         public const uint cHWApiOpControlsMaxInfoEntries = 256;
 
-        /* DOCS-NATIVEMETHODSHANDWHEEL */
+        /* Handwheel */
         public const int cHWApiEventSourceFlagHandwheel = 1;         // Handwheel activation
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTON */
+        /* Push button */
         public const int cHWApiEventSourceFlagPushbutton = 2;        // Pushbutton activation
 
-        /* DOCS-NATIVEMETHODSENABLINGSWITCH */
+        /* Enabling switch */
         public const int cHWApiOpControlsEnablingSwitchPositionNeutral = 0;    // Not pressed
         public const int cHWApiOpControlsEnablingSwitchPositionEnable = 1;     // First step pressed
         public const int cHWApiOpControlsEnablingSwitchPositionPanic = 2;      // Second step pressed
 
-        /* DOCS-NATIVEMETHODSEMERGENCYSTOP */
+        /* Emergency stop */
         public const int cHWApiOpControlsEmergencystopPositionOk = 0;          // Failsafe contact closed => EMERGENCY STOP function not activated
         public const int cHWApiOpControlsEmergencystopPositionAlarm = 1;       // Failsafe contact open => EMERGENCY STOP function activated
 
-        /* DOCS-NATIVEMETHODSJOYSTICK */
+        /* Joystick */
         public const int cHWApiOpControlsMaxJoystickAxes = 6;
 
-        /* DOCS-NATIVEMETHODSKEYBOARD */
+        /* Keyboard */
         public const int cHWApiOpControlsMaxKeyboardKeys = 128;                /* max. number of keys */
         public const int cHWApiOpControlsKeyboardBitmapBytes = 16;             /* (cHWApiOpControlsMaxKeyboardKeys + 7) / 8 */
         public const int cHWApiOpControlsKeyStateReleased = 0;                 /* key released */
         public const int cHWApiOpControlsKeyStatePressed = 1;                   /* key pressed */
 
-        /* DOCS-NATIVEMETHODSDIAG */
+        /* Diagnosis */
         public const uint HWApiDiagSensorCpuTemp = 4;
         public const uint HWApiDiagSensorFanSpeed = 5;
 
@@ -67,7 +67,7 @@ namespace Talteto.HWApi.Implementation
 
         public const uint HWApiDiagBatteryStatusAddInfoFlagCharging = 0x00000001;
 
-        /* DOCS-NATIVEMETHODSCONNBOX */
+        /* Connection box */
         public const int cHWApiConnectionBoxCommandConnect = 0x00000001;
         public const int cHWApiConnectionBoxCommandDisconnect = 0x00000002;
         public const int cHWApiConnectionBoxCommandCancel = 0x00000003;
@@ -86,20 +86,20 @@ namespace Talteto.HWApi.Implementation
         public const int cConnectionBoxWorkAreaZoneWarning = 2;
         public const int cConnectionBoxWorkAreaZoneAlarm = 3;
 
-        /* DOCS-NATIVEMETHODSRFID */
+        /* RFID */
         public const int cRFIDEventCardAttached = 0x00000001;
         public const int cRFIDEventCardDetached = 0x00000002;
         public const int cRFIDLedStateOff = 0;
         public const int cRFIDLedStateOn = 1;
         public const int cRFIDUidLen = 8;
 
-        /* DOCS-NATIVEMETHODSTYPELABEL */
+        /* Type label */
         /*! \brief Get controller information (article number, serial number, device name, ...). */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiTypeLabelGetDeviceInfo(int typePltDevice, ref TypePltDeviceInfo state);
 
-        /* DOCS-NATIVEMETHODSOPCONTROLS */
+        /* Operator controls */
 
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern int HWApiOpControlsGetAvailableControls(out System.IntPtr op);
@@ -116,7 +116,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetTimestamp(ref uint timestamp);
 
-        /* DOCS-NATIVEMETHODSHANDWHEEL */
+        /* Handwheel */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsGetHandwheelInfo(int handle32, ref HWApiOpControlsHandwheelInfo info);
@@ -137,7 +137,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsWriteHandwheel(int handle32, HWApiOpControlsHandwheelState state);
 
-        /* DOCS-NATIVEMETHODSKEYSWITCH */
+        /* Key switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsGetKeyswitchInfo(int handle32, ref HWApiOpControlsKeyswitchInfo info);
@@ -146,7 +146,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadKeyswitch(int handle32, ref HWApiOpControlsKeyswitchState state);
 
-        /* DOCS-NATIVEMETHODSPOTENTIOMETER */
+        /* Potentiometer */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsGetPotentiometerInfo(int handle32, ref HWApiOpControlsPotentiometerInfo info);
@@ -155,7 +155,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadPotentiometer(int handle32, ref HWApiOpControlsPotentiometerState state);
 
-        /* DOCS-NATIVEMETHODSPUSHSWITCH */
+        /* Push switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsGetPushswitchInfo(int handle32, ref HWApiOpControlsPushswitchInfo info);
@@ -164,12 +164,12 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadPushswitch(int handle32, ref HWApiOpControlsPushswitchState state);
 
-        /* DOCS-NATIVEMETHODSPUSHSWITCHLED */
+        /* Push switch LED */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsWritePushswitchLED(int handle32, int ledState);
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTON */
+        /* Push button */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsGetPushbuttonInfo(int handle32, ref HWApiOpControlsPushbuttonInfo info);
@@ -178,22 +178,22 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadPushbutton(int handle32, ref HWApiOpControlsPushbuttonState state);
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTONLED */
+        /* Push button LED */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsWritePushbuttonLED(int handle32, int ledState);
 
-        /* DOCS-NATIVEMETHODSENABLINGSWITCH */
+        /* Enabling switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadEnablingswitch(int handle32, ref HWApiOpControlsEnablingswitchState state);
 
-        /* DOCS-NATIVEMETHODSEMERGENCYSTOP */
+        /* Emergency stop */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadEmergencystop(int handle32, ref HWApiOpControlsEmergencystopState state);
 
-        /* DOCS-NATIVEMETHODSROTARYSWITCH */
+        /* Rotary switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsGetRotaryswitchInfo(int handle32, ref HWApiOpControlsRotaryswitchInfo info);
@@ -202,7 +202,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadRotaryswitch(int handle32, ref HWApiOpControlsRotaryswitchState state);
 
-        /* DOCS-NATIVEMETHODSJOYSTICK */
+        /* Joystick */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsGetJoystickInfo(int handle32, ref HWApiOpControlsJoystickInfo info);
@@ -211,7 +211,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadJoystick(int handle32, ref HWApiOpControlsJoystickState state);
 
-        /* DOCS-NATIVEMETHODSSELECTORSWITCH */
+        /* Selector switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsGetSelectorswitchInfo(int handle32, ref HWApiOpControlsSelectorswitchInfo info);
@@ -220,7 +220,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadSelectorswitch(int handle32, ref HWApiOpControlsSelectorswitchState state);
 
-        /* DOCS-NATIVEMETHODSKEYBOARD */
+        /* Keyboard */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsGetKeyboardInfo(int handle32, ref HWApiOpControlsKeyboardInfo info);
@@ -233,17 +233,17 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadKeyboardRaw(int handle32, ref HWApiOpControlsKeyboardState state);
 
-        /* DOCS-NATIVEMETHODSBUZZER */
+        /* Buzzer */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsWriteBuzzer(int handle32, HWApiOpControlsBuzzerState buzzerState);
 
-        /* DOCS-NATIVEMETHODSBUZZER2 */
+        /* Buzzer 2 */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsWriteBuzzer2(int handle32, HWApiOpControlsBuzzerState2 buzzerState);
 
-        /* DOCS-NATIVEMETHODSOPCONTROLSEVENT */
+        /* Operator control events */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         private static extern Int32 HWApiOpControlsReadEvent2(int[] handle32List, uint numHandles, ref int handle32,
@@ -266,7 +266,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsSetLED(uint ledIndex, int ledState);
 
-        /* DOCS-NATIVEMETHODSDIAG */
+        /* Diagnosis */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiDiagGetSensor(uint sensor, ref Int32 value);
@@ -275,7 +275,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiDiagGetBatteryStatus(ref HWApiDiagBatteryStatus batteryStatus);
 
-        /* DOCS-NATIVEMETHODSCONNBOX */
+        /* Connection box */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiConnectionBoxGetDeviceInfo(ref TypePltDeviceInfo state);
@@ -301,7 +301,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiConnectionBoxGetWorkAreaInfo(ref double distance, ref Int32 zone);
 
-        /* DOCS-NATIVEMETHODSRFID */
+        /* RFID */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiRFIDGetEvent(Int32 timeoutMs, ref Int32 eventType);
@@ -330,7 +330,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiRFIDWriteUserData(uint addr, [In] byte[] buf, uint len);
 
-        /* DOCS-NATIVEMETHODSOPCONTROLS */
+        /* Operator controls */
         public static IList<IOpControlsInfo> HWApiOpControlsGetAvailableControlsHelper()
         {
             List<IOpControlsInfo> result = new List<IOpControlsInfo>();
@@ -382,7 +382,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSOPCONTROLS */
+        /* Operator controls */
         public static Int32 HWApiOpControlsOpenHelper(string name, ref long handle64)
         {
             Int32 result = cHWApiResultNotOk;
@@ -403,7 +403,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-       /* DOCS-NATIVEMETHODSOPCONTROLS */
+       /* Operator controls */
         public static Int32 HWApiOpControlsCloseHelper(long handle64)
         {
             Int32 result = cHWApiResultNotOk;
@@ -420,7 +420,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSHANDWHEEL */
+        /* Handwheel */
         public static Int32 HWApiOpControlsGetHandwheelInfoHelper(long handle64, ref HWApiOpControlsHandwheelInfo info)
         {
             Int32 result = cHWApiResultOk;
@@ -437,7 +437,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSHANDWHEEL */
+        /* Handwheel */
         public static Int32 HWApiOpControlsReadHandwheelHelper(long handle64, ref HWApiOpControlsHandwheelState state)
         {
             Int32 result = cHWApiResultOk;
@@ -454,7 +454,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSHANDWHEEL */
+        /* Handwheel */
         public static Int32 HWApiOpControlsGetHandwheelInfo2Helper(long handle64, ref HWApiOpControlsHandwheelInfo2 info)
         {
             Int32 result = cHWApiResultOk;
@@ -471,7 +471,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSHANDWHEEL */
+        /* Handwheel */
         public static Int32 HWApiOpControlsReadHandwheel2Helper(long handle64, ref HWApiOpControlsHandwheelState2 state)
         {
             Int32 result = cHWApiResultOk;
@@ -488,7 +488,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSHANDWHEEL */
+        /* Handwheel */
         public static Int32 HWApiOpControlsWriteHandwheelHelper(long handle64, HWApiOpControlsHandwheelState state)
         {
             Int32 result = cHWApiResultOk;
@@ -505,7 +505,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSKEYSWITCH */
+        /* Key switch */
         public static Int32 HWApiOpControlsGetKeyswitchInfoHelper(long handle64, ref HWApiOpControlsKeyswitchInfo info)
         {
             Int32 result = cHWApiResultOk;
@@ -522,7 +522,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSKEYSWITCH */
+        /* Key switch */
         public static Int32 HWApiOpControlsReadKeyswitchHelper(long handle64, ref HWApiOpControlsKeyswitchState state)
         {
             Int32 result = cHWApiResultOk;
@@ -539,7 +539,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSPOTENTIOMETER */
+        /* Potentiometer */
         public static Int32 HWApiOpControlsGetPotentiometerInfoHelper(long handle64, ref HWApiOpControlsPotentiometerInfo info)
         {
             Int32 result = cHWApiResultOk;
@@ -556,7 +556,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSPOTENTIOMETER */
+        /* Potentiometer */
         public static Int32 HWApiOpControlsReadPotentiometerHelper(long handle64, ref HWApiOpControlsPotentiometerState state)
         {
             Int32 result = cHWApiResultOk;
@@ -573,7 +573,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSPUSHSWITCH */
+        /* Push switch */
         public static Int32 HWApiOpControlsGetPushswitchInfoHelper(long handle64, ref HWApiOpControlsPushswitchInfo info)
         {
             Int32 result = cHWApiResultOk;
@@ -590,7 +590,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSPUSHSWITCH */
+        /* Push switch */
         public static Int32 HWApiOpControlsReadPushswitchHelper(long handle64, ref HWApiOpControlsPushswitchState state)
         {
             Int32 result = cHWApiResultOk;
@@ -607,7 +607,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSPUSHSWITCHLED */
+        /* Push switch LED */
         public static Int32 HWApiOpControlsWritePushswitchLEDHelper(long handle64, Int32 ledState)
         {
             Int32 result = cHWApiResultOk;
@@ -624,7 +624,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTON */
+        /* Push button */
         public static Int32 HWApiOpControlsGetPushbuttonInfoHelper(long handle64, ref HWApiOpControlsPushbuttonInfo info)
         {
             Int32 result = cHWApiResultOk;
@@ -641,7 +641,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTON */
+        /* Push button */
         public static Int32 HWApiOpControlsReadPushbuttonHelper(long handle64, ref HWApiOpControlsPushbuttonState state)
         {
             Int32 result = cHWApiResultOk;
@@ -658,7 +658,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTONLED */
+        /* Push button LED */
         public static Int32 HWApiOpControlsWritePushbuttonLEDHelper(long handle64, Int32 ledState)
         {
             Int32 result = cHWApiResultOk;
@@ -675,7 +675,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSENABLINGSWITCH */
+        /* Enabling switch */
         public static Int32 HWApiOpControlsReadEnablingswitchHelper(long handle64, ref HWApiOpControlsEnablingswitchState state)
         {
             Int32 result = cHWApiResultOk;
@@ -692,7 +692,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSEMERGENCYSTOP */
+        /* Emergency stop */
         public static Int32 HWApiOpControlsReadEmergencystopHelper(long handle64, ref HWApiOpControlsEmergencystopState state)
         {
             Int32 result = cHWApiResultOk;
@@ -709,7 +709,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSROTARYSWITCH */
+        /* Rotary switch */
         public static Int32 HWApiOpControlsGetRotaryswitchInfoHelper(long handle64, ref HWApiOpControlsRotaryswitchInfo info)
         {
             Int32 result = cHWApiResultOk;
@@ -726,7 +726,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSROTARYSWITCH */
+        /* Rotary switch */
         public static Int32 HWApiOpControlsReadRotaryswitchHelper(long handle64, ref HWApiOpControlsRotaryswitchState state)
         {
             Int32 result = cHWApiResultOk;
@@ -743,7 +743,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSJOYSTICK */
+        /* Joystick */
         public static Int32 HWApiOpControlsGetJoystickInfoHelper(long handle64, ref HWApiOpControlsJoystickInfo info)
         {
             Int32 result = cHWApiResultOk;
@@ -760,7 +760,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSJOYSTICK */
+        /* Joystick */
         public static Int32 HWApiOpControlsReadJoystickHelper(long handle64, ref HWApiOpControlsJoystickState state)
         {
             Int32 result = cHWApiResultOk;
@@ -777,7 +777,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSSELECTORSWITCH */
+        /* Selector switch */
         public static Int32 HWApiOpControlsGetSelectorswitchInfoHelper(long handle64, ref HWApiOpControlsSelectorswitchInfo info)
         {
             Int32 result = cHWApiResultOk;
@@ -794,7 +794,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSSELECTORSWITCH */
+        /* Selector switch */
         public static Int32 HWApiOpControlsReadSelectorswitchHelper(long handle64, ref HWApiOpControlsSelectorswitchState state)
         {
             Int32 result = cHWApiResultOk;
@@ -811,7 +811,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSKEYBOARD */
+        /* Keyboard */
         public static Int32 HWApiOpControlsGetKeyboardInfoHelper(long handle64, ref HWApiOpControlsKeyboardInfo info)
         {
             Int32 result = cHWApiResultOk;
@@ -828,7 +828,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSKEYBOARD */
+        /* Keyboard */
         public static Int32 HWApiOpControlsReadKeyboardHelper(long handle64, ref HWApiOpControlsKeyboardState state)
         {
             Int32 result = cHWApiResultOk;
@@ -844,7 +844,7 @@ namespace Talteto.HWApi.Implementation
 
             return result;
         }
-        /* DOCS-NATIVEMETHODSKEYBOARD */
+        /* Keyboard */
         public static Int32 HWApiOpControlsReadKeyboardRawHelper(long handle64, ref HWApiOpControlsKeyboardState state)
         {
             Int32 result = cHWApiResultOk;
@@ -861,7 +861,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSBUZZER */
+        /* Buzzer */
         public static Int32 HWApiOpControlsWriteBuzzerHelper(long handle64, HWApiOpControlsBuzzerState buzzerState)
         {
             Int32 result = cHWApiResultOk;
@@ -878,7 +878,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSBUZZER2 */
+        /* Buzzer 2 */
         public static Int32 HWApiOpControlsWriteBuzzer2Helper(long handle64, HWApiOpControlsBuzzerState2 buzzerState)
         {
             Int32 result = cHWApiResultOk;
@@ -895,7 +895,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-       /* DOCS-NATIVEMETHODSOPCONTROLSEVENT */
+       /* Operator control events */
         public static Int32 HWApiOpControlsReadEvent2Helper(long[] handle64List, out long signalledHandle64,
             out HWApiOpControlsReadEvent2Data evtData, Int32 timeoutMs)
         {
@@ -933,7 +933,7 @@ namespace Talteto.HWApi.Implementation
             return result;
         }
 
-        /* DOCS-NATIVEMETHODSCONNBOX */
+        /* Connection box */
         public static Int32 HWApiConnectionBoxGetEventHelper(Int32 timeoutMs, ref Int32 eventType,
             ref HWApiConnectionBoxGetEventData evtData)
         {
@@ -942,7 +942,7 @@ namespace Talteto.HWApi.Implementation
             return NativeMethods.HWApiConnectionBoxGetEvent(timeoutMs, ref eventType, ref evtData, (uint)evtDataBufSize);
         }
 
-        /* DOCS-NATIVEMETHODSSTRUCTS */
+        /* Structs */
         /* TypePltDeviceInfo */
         [StructLayout(LayoutKind.Sequential)]
         public struct TypePltDeviceInfo
@@ -1017,7 +1017,7 @@ namespace Talteto.HWApi.Implementation
             public UInt32 functionVariant;
         }
 
-        /* DOCS-NATIVEMETHODSOPCONTROLS */
+        /* Operator controls */
         /* HW_API_OP_CONTROLS_INFO */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsInfo
@@ -1035,22 +1035,22 @@ namespace Talteto.HWApi.Implementation
             public HWApiOpControlsInfo[] opcontrolsInfo;
         }
 
-        /* DOCS-NATIVEMETHODSHANDWHEEL */
+        /* Handwheel */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsHandwheelInfo
         {
             [MarshalAs(UnmanagedType.U4)]
-            public UInt32 mountLocation;               // DOCS-NATIVEMETHODSMOUNTLOCATION
+            public UInt32 mountLocation;               // Mount location of the control
             [MarshalAs(UnmanagedType.I4)]
             public UInt32 numNotches;                  // Number of notches (ditent positions) of the handwheel
         }
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTON */
+        /* Push button */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsHandwheelInfo2
         {
             [MarshalAs(UnmanagedType.U4)]
-            public UInt32 mountLocation;                // DOCS-NATIVEMETHODSMOUNTLOCATION
+            public UInt32 mountLocation;                // Mount location of the control
             [MarshalAs(UnmanagedType.I4)]
             public UInt32 numNotches;                   // Number of notches (ditent positions) of the handwheel
             [MarshalAs(UnmanagedType.I1)]
@@ -1064,7 +1064,7 @@ namespace Talteto.HWApi.Implementation
             public Int32 position;                     // Current handwheel position HW_API_OP_CONTROLS_HANDWHEEL_POSITION_xxx
         }
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTON */
+        /* Push button */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsHandwheelState2
         {
@@ -1074,7 +1074,7 @@ namespace Talteto.HWApi.Implementation
             public Int32 pushbuttonPosition;            // Current pushbutton position HW_API_OP_CONTROLS_PUSHBUTTON_POSITION_xxx
         }
 
-        /* DOCS-NATIVEMETHODSJOYSTICK */
+        /* Joystick */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsJoystickRange
         {
@@ -1084,12 +1084,12 @@ namespace Talteto.HWApi.Implementation
             public Int32 max;
         }
 
-        /* DOCS-NATIVEMETHODSJOYSTICK */
+        /* Joystick */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsJoystickInfo
         {
             [MarshalAs(UnmanagedType.U4)]
-            public UInt32 mountLocation;              // DOCS-NATIVEMETHODSMOUNTLOCATION
+            public UInt32 mountLocation;              // Mount location of the control
             [MarshalAs(UnmanagedType.I4)]
             public Int32 numAxes;                     // Number of axes: 6
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = cHWApiOpControlsMaxJoystickAxes)]
@@ -1120,7 +1120,7 @@ namespace Talteto.HWApi.Implementation
             public Int32 axis5;                      // Axis 5 value
         }
 
-        /* DOCS-NATIVEMETHODSKEYBOARD */
+        /* Keyboard */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsKeyboardInfo
         {
@@ -1148,12 +1148,12 @@ namespace Talteto.HWApi.Implementation
             public Int32 keyState;                  /* cHWApiOpControlsKeyStateReleased or cHWApiOpControlsKeyStatePressed */
         }
 
-        /* DOCS-NATIVEMETHODSKEYSWITCH */
+        /* Key switch */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsKeyswitchInfo
         {
             [MarshalAs(UnmanagedType.U4)]
-            public UInt32 mountLocation;              // DOCS-NATIVEMETHODSMOUNTLOCATION
+            public UInt32 mountLocation;              // Mount location of the control
             [MarshalAs(UnmanagedType.I4)]
             public Int32 numPositions;                // Number of keyswitch positions
         }
@@ -1165,7 +1165,7 @@ namespace Talteto.HWApi.Implementation
             public Int32 position;                    // Current keyswitch position
         }
 
-        /* DOCS-NATIVEMETHODSPOTENTIOMETER */
+        /* Potentiometer */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsPotentiometerRange
         {
@@ -1179,7 +1179,7 @@ namespace Talteto.HWApi.Implementation
         public struct HWApiOpControlsPotentiometerInfo
         {
             [MarshalAs(UnmanagedType.U4)]
-            public UInt32 mountLocation;          // DOCS-NATIVEMETHODSMOUNTLOCATION
+            public UInt32 mountLocation;          // Mount location of the control
             [MarshalAs(UnmanagedType.Struct)]
             public HWApiOpControlsPotentiometerRange range;
         }
@@ -1191,12 +1191,12 @@ namespace Talteto.HWApi.Implementation
             public Int32 position;                // Current potentiometer position
         }
 
-        /* DOCS-NATIVEMETHODSPUSHSWITCH */
+        /* Push switch */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsPushswitchInfo
         {
             [MarshalAs(UnmanagedType.U4)]
-            public UInt32 mountLocation;          // DOCS-NATIVEMETHODSMOUNTLOCATION
+            public UInt32 mountLocation;          // Mount location of the control
             [MarshalAs(UnmanagedType.I1)]
             public byte ledAvailable;             // If > 0 then LED is available
         }
@@ -1210,12 +1210,12 @@ namespace Talteto.HWApi.Implementation
             public Int32 ledState;                // Current LED state
         }
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTON */
+        /* Push button */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsPushbuttonInfo
         {
             [MarshalAs(UnmanagedType.U4)]
-            public UInt32 mountLocation;          // DOCS-NATIVEMETHODSMOUNTLOCATION
+            public UInt32 mountLocation;          // Mount location of the control
             [MarshalAs(UnmanagedType.I1)]
             public byte ledAvailable;             // If > 0 then LED is available
         }
@@ -1229,7 +1229,7 @@ namespace Talteto.HWApi.Implementation
             public Int32 ledState;                // Current LED state
         }
 
-        /* DOCS-NATIVEMETHODSEMERGENCYSTOP */
+        /* Emergency stop */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsEmergencystopState
         {
@@ -1237,7 +1237,7 @@ namespace Talteto.HWApi.Implementation
             public Int32 position;                // Current emergency-stop position
         }
 
-        /* DOCS-NATIVEMETHODSENABLINGSWITCH */
+        /* Enabling switch */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsEnablingswitchState
         {
@@ -1252,7 +1252,7 @@ namespace Talteto.HWApi.Implementation
             /* Generic part */
             [FieldOffset(0)]
             [MarshalAs(UnmanagedType.I4)]
-            public Int32 type;                                                          /* DOCS-NATIVEMETHODSOPCONTROLSEVENTTYPES */
+            public Int32 type;                                                          /* Operator control type of the event */
             [FieldOffset(4)]
             [MarshalAs(UnmanagedType.U4)]
             public UInt32 timestamp;                                                    /* milli-seconds since start */
@@ -1260,48 +1260,48 @@ namespace Talteto.HWApi.Implementation
             /* Control specific part */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsJoystickState2 joystickState;                         /* DOCS-NATIVEMETHODSJOYSTICK */
+            public HWApiOpControlsJoystickState2 joystickState;                         /* Joystick */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsHandwheelState handwheelState;                        /* DOCS-NATIVEMETHODSHANDWHEEL */
+            public HWApiOpControlsHandwheelState handwheelState;                        /* Handwheel */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsHandwheelEventState handwheelEventState;              /* DOCS-NATIVEMETHODSHANDWHEEL */
+            public HWApiOpControlsHandwheelEventState handwheelEventState;              /* Handwheel */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsKeyswitchState keyswitchState;                        /* DOCS-NATIVEMETHODSKEYSWITCH */
+            public HWApiOpControlsKeyswitchState keyswitchState;                        /* Key switch */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsPushbuttonState pushbuttonState;                      /* DOCS-NATIVEMETHODSPUSHBUTTON */
+            public HWApiOpControlsPushbuttonState pushbuttonState;                      /* Push button */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsPushswitchState pushswitchState;                      /* DOCS-NATIVEMETHODSPUSHSWITCH */
+            public HWApiOpControlsPushswitchState pushswitchState;                      /* Push switch */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsPotentiometerState potentiometerState;                /* DOCS-NATIVEMETHODSPOTENTIOMETER */
+            public HWApiOpControlsPotentiometerState potentiometerState;                /* Potentiometer */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsEmergencystopState emergencystopState;  /* DOCS-NATIVEMETHODSEMERGENCYSTOP */
+            public HWApiOpControlsEmergencystopState emergencystopState;  /* Emergency stop */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsEnablingswitchState enablingswitchState;              /* DOCS-NATIVEMETHODSENABLINGSWITCH */
+            public HWApiOpControlsEnablingswitchState enablingswitchState;              /* Enabling switch */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsRotaryswitchState rotaryswitchState;                  /* DOCS-NATIVEMETHODSROTARYSWITCH */
+            public HWApiOpControlsRotaryswitchState rotaryswitchState;                  /* Rotary switch */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsSelectorswitchState selectorswitchState;              /* DOCS-NATIVEMETHODSSELECTORSWITCH */
+            public HWApiOpControlsSelectorswitchState selectorswitchState;              /* Selector switch */
             [FieldOffset(8)]
             [MarshalAs(UnmanagedType.Struct)]
-            public HWApiOpControlsKeyState keyState;                                    /* DOCS-NATIVEMETHODSKEYBOARD */
+            public HWApiOpControlsKeyState keyState;                                    /* Keyboard */
         }
 
-        /* DOCS-NATIVEMETHODSROTARYSWITCH */
+        /* Rotary switch */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsRotaryswitchInfo
         {
             [MarshalAs(UnmanagedType.U4)]
-            public UInt32 mountLocation;              // DOCS-NATIVEMETHODSMOUNTLOCATION
+            public UInt32 mountLocation;              // Mount location of the control
             [MarshalAs(UnmanagedType.I4)]
             public Int32 numPositions;                // Number of keyswitch positions
         }
@@ -1313,12 +1313,12 @@ namespace Talteto.HWApi.Implementation
             public Int32 position;                    // Current rotary-switch position
         }
 
-        /* DOCS-NATIVEMETHODSSELECTORSWITCH */
+        /* Selector switch */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsSelectorswitchInfo
         {
             [MarshalAs(UnmanagedType.U4)]
-            public UInt32 mountLocation;              // DOCS-NATIVEMETHODSMOUNTLOCATION
+            public UInt32 mountLocation;              // Mount location of the control
             [MarshalAs(UnmanagedType.I4)]
             public Int32 numPositions;                // Number of keyswitch positions
         }
@@ -1334,14 +1334,14 @@ namespace Talteto.HWApi.Implementation
         public struct HWApiOpControlsEnablingSwitchEventData
         {
             [MarshalAs(UnmanagedType.I4)]
-            public Int32 position;                      // DOCS-NATIVEMETHODSENABLINGSWITCH
+            public Int32 position;                      // Enabling switch
         }
 
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiOpControlsEmergencyStopEventData
         {
             [MarshalAs(UnmanagedType.I4)]
-            public Int32 position;                      // DOCS-NATIVEMETHODSEMERGENCYSTOP
+            public Int32 position;                      // Emergency stop
         }
 
         [StructLayout(LayoutKind.Sequential)]
@@ -1371,7 +1371,7 @@ namespace Talteto.HWApi.Implementation
             public int freq;                           /* frequency of buzz in Hz */
         }
 
-        /* DOCS-NATIVEMETHODSDIAG */
+        /* Diagnosis */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiDiagBatteryStatus
         {
@@ -1390,7 +1390,7 @@ namespace Talteto.HWApi.Implementation
                                                 /* or not applicable */
         }
 
-        /* DOCS-NATIVEMETHODSCONNBOX */
+        /* Connection box */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiConnectionBoxAddressChangedEventData
         {
@@ -1485,7 +1485,7 @@ namespace Talteto.HWApi.Implementation
             public HWApiConnectionBoxWalUpdateEventData walUpdate;  
         }
 
-        /* DOCS-NATIVEMETHODSRFID */
+        /* RFID */
         [StructLayout(LayoutKind.Sequential)]
         public struct HWApiRFIDUid
         {

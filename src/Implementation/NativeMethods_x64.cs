@@ -11,7 +11,7 @@ namespace Talteto.HWApi.Implementation
     /// </summary>
     internal static class NativeMethods_x64
     {
-        /* DOCS-NATIVEMETHODSOPCONTROLS */
+        /* Operator controls */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsOpen([MarshalAs(UnmanagedType.LPStr)] string name, ref long handle64);
@@ -20,7 +20,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsClose(long handle64);
 
-        /* DOCS-NATIVEMETHODSHANDWHEEL */
+        /* Handwheel */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetHandwheelInfo(long handle64, ref HWApiOpControlsHandwheelInfo info);
@@ -41,7 +41,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsWriteHandwheel(long handle64, HWApiOpControlsHandwheelState state);
 
-        /* DOCS-NATIVEMETHODSKEYSWITCH */
+        /* Key switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetKeyswitchInfo(long handle64, ref HWApiOpControlsKeyswitchInfo info);
@@ -50,7 +50,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadKeyswitch(long handle64, ref HWApiOpControlsKeyswitchState state);
 
-        /* DOCS-NATIVEMETHODSPOTENTIOMETER */
+        /* Potentiometer */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetPotentiometerInfo(long handle64, ref HWApiOpControlsPotentiometerInfo info);
@@ -59,7 +59,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadPotentiometer(long handle64, ref HWApiOpControlsPotentiometerState state);
 
-        /* DOCS-NATIVEMETHODSPUSHSWITCH */
+        /* Push switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetPushswitchInfo(long handle64, ref HWApiOpControlsPushswitchInfo info);
@@ -68,12 +68,12 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadPushswitch(long handle64, ref HWApiOpControlsPushswitchState state);
 
-        /* DOCS-NATIVEMETHODSPUSHSWITCHLED */
+        /* Push switch LED */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsWritePushswitchLED(long handle64, int ledState);
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTON */
+        /* Push button */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetPushbuttonInfo(long handle64, ref HWApiOpControlsPushbuttonInfo info);
@@ -82,22 +82,22 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadPushbutton(long handle64, ref HWApiOpControlsPushbuttonState state);
 
-        /* DOCS-NATIVEMETHODSPUSHBUTTONLED */
+        /* Push button LED */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsWritePushbuttonLED(long handle64, int ledState);
 
-        /* DOCS-NATIVEMETHODSENABLINGSWITCH */
+        /* Enabling switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadEnablingswitch(long handle64, ref HWApiOpControlsEnablingswitchState state);
 
-        /* DOCS-NATIVEMETHODSEMERGENCYSTOP */
+        /* Emergency stop */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadEmergencystop(long handle64, ref HWApiOpControlsEmergencystopState state);
 
-        /* DOCS-NATIVEMETHODSROTARYSWITCH */
+        /* Rotary switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetRotaryswitchInfo(long handle64, ref HWApiOpControlsRotaryswitchInfo info);
@@ -106,7 +106,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadRotaryswitch(long handle64, ref HWApiOpControlsRotaryswitchState state);
 
-        /* DOCS-NATIVEMETHODSJOYSTICK */
+        /* Joystick */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetJoystickInfo(long handle64, ref HWApiOpControlsJoystickInfo info);
@@ -115,7 +115,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadJoystick(long handle64, ref HWApiOpControlsJoystickState state);
 
-        /* DOCS-NATIVEMETHODSSELECTORSWITCH */
+        /* Selector switch */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetSelectorswitchInfo(long handle64, ref HWApiOpControlsSelectorswitchInfo info);
@@ -124,7 +124,7 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadSelectorswitch(long handle64, ref HWApiOpControlsSelectorswitchState state);
 
-        /* DOCS-NATIVEMETHODSKEYBOARD */
+        /* Keyboard */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsGetKeyboardInfo(long handle64, ref HWApiOpControlsKeyboardInfo info);
@@ -137,17 +137,17 @@ namespace Talteto.HWApi.Implementation
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadKeyboardRaw(long handle64, ref HWApiOpControlsKeyboardState state);
 
-        /* DOCS-NATIVEMETHODSBUZZER */
+        /* Buzzer */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsWriteBuzzer(long handle64, HWApiOpControlsBuzzerState buzzerState);
 
-        /* DOCS-NATIVEMETHODSBUZZER2 */
+        /* Buzzer 2 */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsWriteBuzzer2(long handle64, HWApiOpControlsBuzzerState2 buzzerState);
 
-        /* DOCS-NATIVEMETHODSOPCONTROLSEVENT */
+        /* Operator control events */
         [DllImport(HWApiDllName, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I4)]
         public static extern Int32 HWApiOpControlsReadEvent2(long[] handle64List, uint numHandles, ref long handle64,
